@@ -1,0 +1,14 @@
+using Resto.Front.Api.Data.Modifiers;
+using System;
+
+namespace Plugin.SailPlay.App.Models
+{
+    public class SelectedModifierItem
+    {
+        public string Name { get; set; }
+        public Guid Id { get; set; }
+        public int MaxCount { get; set; }
+        public int Count { get; set; }
+        public Guid ModifierGroup { get; set; }
+    }
+}
