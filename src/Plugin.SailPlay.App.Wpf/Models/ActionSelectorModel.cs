@@ -1,8 +1,6 @@
 using System;
 using Clients.SailPlay.Base;
-using Clients.SailPlay.Data;
 using FluentValidation;
-using Plugin.SailPlay.App.Events;
 using Plugin.SailPlay.App.Extensions;
 using Plugin.SailPlay.App.Extensions.Order.Mts;
 using Plugin.SailPlay.App.Extensions.Order.SailPlay;
@@ -52,7 +50,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                     if (!cashbackGift.IsActive)
                         return _orderPromocode = "???";
 
-                    if (PromocodeHelper.CheckPromocode(promocode) != ValidationResult.Success)
+                    if (PromocodeHelper.CheckPromocode(promocode) != PromocodeHelper.PromocodeStatus.Default)
                         return _orderPromocode = "???";
 
                     if (order.CashbackGiftAdded())

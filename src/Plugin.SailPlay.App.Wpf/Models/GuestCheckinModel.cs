@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using Clients.SailPlay.Base;
 using Clients.SailPlay.Params;
-using Plugin.SailPlay.App.Delegates.CommandDelegates;
 using Plugin.SailPlay.App.Extensions;
 using Plugin.SailPlay.App.Extensions.Order.SailPlay;
 using Plugin.SailPlay.App.Helpers;
@@ -290,7 +289,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                     ClearLoadingMessage();
                     ViewModel.Window.Dispatcher.Invoke(() =>
                     {
-                        ((ViewModel as GuestCheckinViewModel).GoToUserInfoCommand as Delegates.CommandDelegates.RelayCommand).RaiseCanExecuteChanged();
+                        ((ViewModel as GuestCheckinViewModel).GoToUserInfoCommand as RelayCommand).RaiseCanExecuteChanged();
                     });
 
                 }

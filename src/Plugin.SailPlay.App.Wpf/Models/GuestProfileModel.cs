@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using Clients.SailPlay.Enums;
 using Clients.SailPlay.Params;
-using Plugin.SailPlay.App.Delegates.CommandDelegates;
 using Plugin.SailPlay.App.Extensions;
 using Plugin.SailPlay.App.Extensions.Order.SailPlay;
 using Plugin.SailPlay.App.Helpers;

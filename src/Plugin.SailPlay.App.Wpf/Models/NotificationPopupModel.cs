@@ -1,4 +1,3 @@
-using Plugin.SailPlay.App.Delegates.CommandDelegates;
 using Plugin.SailPlay.App.Extensions;
 using Plugin.SailPlay.App.Helpers;
 using Plugin.SailPlay.App.Wpf.Base;

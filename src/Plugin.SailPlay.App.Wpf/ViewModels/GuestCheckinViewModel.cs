@@ -1,6 +1,6 @@
 namespace Plugin.SailPlay.App.Wpf.ViewModels;
 
-using Helpers;
+using App.Helpers;
 using Validators;
 using Base;
 using Models;

@@ -31,7 +31,7 @@ namespace Plugin.SailPlay.App.Handlers
             _closedOrderIds = PluginContext.Operations.GetOrders(false, false)
                 .Where(item => item is IDeliveryOrder)
                 .Where(item => item.Status == OrderStatus.Closed)
-                .Select(item => item.Id)
+                .Select(item => ((IDeliveryOrder)item).DeliveryId)
                 .ToList();
 
             var disposable = new CompositeDisposable();

@@ -75,7 +75,7 @@ namespace Plugin.SailPlay.App.Handlers
                 }
 
                 // Кнопка настройки МТС Cashback
-                if (PluginContext.Config.EnabledMtsPremium)
+                if (PluginContext.Config.EnabledMtsCashback)
                 {
                     _disposable.Add(PluginContext.Operations.AddButtonToPluginsMenu(
                         CultureHelper.GetCultureString("string_mts_cashback_configuration"),

@@ -114,7 +114,7 @@ namespace Plugin.SailPlay.App.DependencyInjection.Modules
 			Kernel.Bind<INorvimexClientConfig>()
 				.ToMethod(context =>
 				{
-					return new NorvimexClientConfigLoader().Load();
+					return new CofixClientConfigLoader().Load();
 				});
 
 			Kernel.Bind<IMtsCashbackConfig>()

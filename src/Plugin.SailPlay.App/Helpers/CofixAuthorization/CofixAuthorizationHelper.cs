@@ -1,5 +1,4 @@
 using Clients.CofixDelivery.Clients;
-using Clients.CofixDelivery.Enums;
 using Clients.CofixDelivery.Models;
 using Clients.MtsPremium.Extensions;
 using RestSharp;

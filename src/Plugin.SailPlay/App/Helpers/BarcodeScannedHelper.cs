@@ -1,10 +1,6 @@
-using Clients.NorvimexDelivery.Requests;
-using Clients.NorvimexDelivery.Responses;
-using Clients.NorvimexDelivery.ResponseWrapper;
 using Clients.SailPlay.Enums;
 using Clients.SailPlay.Models;
 using Clients.SailPlay.Params;
-using Plugin.SailPlay.App.Extensions.Mts;
 using Plugin.SailPlay.App.Extensions.Order.Mts;
 using Plugin.SailPlay.App.Extensions.Order.SailPlay;
 using Plugin.SailPlay.App.Models;

@@ -69,7 +69,7 @@ namespace Plugin.SailPlay.App.Helpers
                     return PromocodeStatus.NotAvailable;
                 }
 
-                return PromocodeStatus.Applied;
+                return PromocodeStatus.Default;
             }
 
             return PromocodeStatus.NotFound;
