@@ -1,4 +1,3 @@
-using Resto.Front.Api.Data.Modifiers;
 using System;
 
 namespace Plugin.SailPlay.App.Models

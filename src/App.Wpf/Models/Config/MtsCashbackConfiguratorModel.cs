@@ -1,0 +1,139 @@
+using Plugin.SailPlay.App.Helpers;
+using Plugin.SailPlay.App.Helpers.Config;
+using Plugin.SailPlay.App.Wpf.Base;
+using Resto.Front.Api.UI;
+using Serilog;
+using System;
+
+namespace Plugin.SailPlay.App.Wpf.Models.Config
+{
+    /// <summary>
+    /// Модель окна настройки MTS Cashback.
+    /// </summary>
+    public class MtsCashbackConfiguratorModel : BaseModel
+    {
+        private readonly IViewManager _viewManager;
+        private string _server;
+        private string _authorizationToken;
+
+        /// <summary>
+        /// Адрес сервера MTS Cashback.
+        /// </summary>
+        public string Server
+        {
+            get => _server;
+            set
+            {
+                if (_server != value)
+                {
+                    _server = value;
+                    OnPropertyChanged(nameof(Server));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Токен авторизации.
+        /// </summary>
+        public string AuthorizationToken
+        {
+            get => _authorizationToken;
+            set
+            {
+                if (_authorizationToken != value)
+                {
+                    _authorizationToken = value;
+                    OnPropertyChanged(nameof(AuthorizationToken));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Инициализирует экземпляр класса <see cref="MtsCashbackConfiguratorModel"/>.
+        /// </summary>
+        /// <param name="viewManager">Интерфейс iikoFront (клавиатура).</param>
+        public MtsCashbackConfiguratorModel(IViewManager viewManager)
+        {
+            _viewManager = viewManager;
+
+            RunLoadingOperation(() =>
+            {
+                var config = new MtsCashbackConfigLoader().Load();
+                Server = config.Server;
+                AuthorizationToken = config.AuthorizationToken;
+            });
+        }
+
+        #region Methods
+
+        /// <summary>
+        /// Ввести адрес сервера с клавиатуры.
+        /// </summary>
+        internal void ShowServerKeyboard() => Server = ShowKeyboard("string_server", Server);
+
+        /// <summary>
+        /// Ввести токен авторизации с клавиатуры.
+        /// </summary>
+        internal void ShowAuthorizationTokenKeyboard() =>
+            AuthorizationToken = ShowKeyboard("string_authorization_token", AuthorizationToken);
+
+        /// <summary>
+        /// Применить настройки: сохранить и закрыть окно.
+        /// </summary>
+        internal void Apply()
+        {
+            RunLoadingOperation(() =>
+            {
+                try
+                {
+                    var loader = new MtsCashbackConfigLoader();
+                    var config = loader.Load();
+                    config.Server = Server;
+                    config.AuthorizationToken = AuthorizationToken;
+                    loader.Save(config);
+
+                    Close();
+                }
+                catch (Exception e)
+                {
+                    Log.Error(e, e.Message);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Не применять настройки.
+        /// </summary>
+        internal void Cancel() => Close();
+
+        /// <summary>
+        /// Показать клавиатуру для ввода значения.
+        /// </summary>
+        /// <param name="titleKey">Ключ строки заголовка.</param>
+        /// <param name="value">Текущее значение.</param>
+        /// <returns>Введённое значение.</returns>
+        private string ShowKeyboard(string titleKey, string value)
+        {
+            try
+            {
+                return KeyboardHelper.ShowKeyboard(_viewManager, ViewModel.Window,
+                    CultureHelper.GetCultureString(titleKey), value);
+            }
+            catch (Exception e)
+            {
+                Log.Error(e, e.Message);
+                return value;
+            }
+        }
+
+        /// <summary>
+        /// Закрыть окно.
+        /// </summary>
+        private void Close()
+        {
+            ViewModel.Window.Dispatcher.Invoke(() => ViewModel.Window.Close());
+        }
+
+        #endregion Methods
+    }
+}
