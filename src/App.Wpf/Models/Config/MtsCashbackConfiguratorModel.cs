@@ -1,6 +1,4 @@
-using Plugin.SailPlay.App.Helpers;
 using Plugin.SailPlay.App.Helpers.Config;
-using Plugin.SailPlay.App.Wpf.Base;
 using Resto.Front.Api.UI;
 using Serilog;
 using System;
@@ -10,9 +8,8 @@ namespace Plugin.SailPlay.App.Wpf.Models.Config
     /// <summary>
     /// Модель окна настройки MTS Cashback.
     /// </summary>
-    public class MtsCashbackConfiguratorModel : BaseModel
+    public class MtsCashbackConfiguratorModel : ConfiguratorModel
     {
-        private readonly IViewManager _viewManager;
         private string _server;
         private string _authorizationToken;
 
@@ -53,9 +50,8 @@ namespace Plugin.SailPlay.App.Wpf.Models.Config
         /// </summary>
         /// <param name="viewManager">Интерфейс iikoFront (клавиатура).</param>
         public MtsCashbackConfiguratorModel(IViewManager viewManager)
+            : base(viewManager)
         {
-            _viewManager = viewManager;
-
             RunLoadingOperation(() =>
             {
                 var config = new MtsCashbackConfigLoader().Load();
@@ -99,39 +95,6 @@ namespace Plugin.SailPlay.App.Wpf.Models.Config
                     Log.Error(e, e.Message);
                 }
             });
-        }
-
-        /// <summary>
-        /// Не применять настройки.
-        /// </summary>
-        internal void Cancel() => Close();
-
-        /// <summary>
-        /// Показать клавиатуру для ввода значения.
-        /// </summary>
-        /// <param name="titleKey">Ключ строки заголовка.</param>
-        /// <param name="value">Текущее значение.</param>
-        /// <returns>Введённое значение.</returns>
-        private string ShowKeyboard(string titleKey, string value)
-        {
-            try
-            {
-                return KeyboardHelper.ShowKeyboard(_viewManager, ViewModel.Window,
-                    CultureHelper.GetCultureString(titleKey), value);
-            }
-            catch (Exception e)
-            {
-                Log.Error(e, e.Message);
-                return value;
-            }
-        }
-
-        /// <summary>
-        /// Закрыть окно.
-        /// </summary>
-        private void Close()
-        {
-            ViewModel.Window.Dispatcher.Invoke(() => ViewModel.Window.Close());
         }
 
         #endregion Methods

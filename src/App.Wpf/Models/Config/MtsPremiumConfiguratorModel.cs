@@ -1,6 +1,4 @@
-using Plugin.SailPlay.App.Helpers;
 using Plugin.SailPlay.App.Helpers.Config;
-using Plugin.SailPlay.App.Wpf.Base;
 using Plugin.SailPlay.App.Wpf.Enums;
 using Resto.Front.Api.UI;
 using Serilog;
@@ -12,9 +10,8 @@ namespace Plugin.SailPlay.App.Wpf.Models.Config
     /// <summary>
     /// Модель окна настройки MTS Premium.
     /// </summary>
-    public class MtsPremiumConfiguratorModel : BaseModel
+    public class MtsPremiumConfiguratorModel : ConfiguratorModel
     {
-        private readonly IViewManager _viewManager;
         private string _locationId;
         private string _authorizationToken;
         private AccessStatus _accessStatus;
@@ -72,9 +69,8 @@ namespace Plugin.SailPlay.App.Wpf.Models.Config
         /// </summary>
         /// <param name="viewManager">Интерфейс iikoFront (клавиатура).</param>
         public MtsPremiumConfiguratorModel(IViewManager viewManager)
+            : base(viewManager)
         {
-            _viewManager = viewManager;
-
             RunLoadingOperation(() =>
             {
                 var config = new MtsConfigLoader().Load();
@@ -128,11 +124,6 @@ namespace Plugin.SailPlay.App.Wpf.Models.Config
         }
 
         /// <summary>
-        /// Не применять настройки.
-        /// </summary>
-        internal void Cancel() => Close();
-
-        /// <summary>
         /// Проверить доступ к MTS Premium (клиент строится по сохранённому конфигу).
         /// </summary>
         private void CheckAccess()
@@ -151,34 +142,6 @@ namespace Plugin.SailPlay.App.Wpf.Models.Config
                 Log.Error(e, e.Message);
                 AccessStatus = AccessStatus.Fail;
             }
-        }
-
-        /// <summary>
-        /// Показать клавиатуру для ввода значения.
-        /// </summary>
-        /// <param name="titleKey">Ключ строки заголовка.</param>
-        /// <param name="value">Текущее значение.</param>
-        /// <returns>Введённое значение.</returns>
-        private string ShowKeyboard(string titleKey, string value)
-        {
-            try
-            {
-                return KeyboardHelper.ShowKeyboard(_viewManager, ViewModel.Window,
-                    CultureHelper.GetCultureString(titleKey), value);
-            }
-            catch (Exception e)
-            {
-                Log.Error(e, e.Message);
-                return value;
-            }
-        }
-
-        /// <summary>
-        /// Закрыть окно.
-        /// </summary>
-        private void Close()
-        {
-            ViewModel.Window.Dispatcher.Invoke(() => ViewModel.Window.Close());
         }
 
         #endregion Methods

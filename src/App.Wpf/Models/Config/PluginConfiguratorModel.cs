@@ -1,6 +1,5 @@
 using Plugin.SailPlay.App.Helpers;
 using Plugin.SailPlay.App.Helpers.Config;
-using Plugin.SailPlay.App.Wpf.Base;
 using Resto.Front.Api.UI;
 using Serilog;
 using System;
@@ -11,9 +10,8 @@ namespace Plugin.SailPlay.App.Wpf.Models.Config
     /// <summary>
     /// Модель окна настройки плагина.
     /// </summary>
-    public class PluginConfiguratorModel : BaseModel
+    public class PluginConfiguratorModel : ConfiguratorModel
     {
-        private readonly IViewManager _viewManager;
         private bool _isEnabledExtendedLogging;
         private bool _enabledBonusWriteOff;
         private bool _enabledChequeProcessor;
@@ -161,9 +159,8 @@ namespace Plugin.SailPlay.App.Wpf.Models.Config
         /// </summary>
         /// <param name="viewManager">Интерфейс iikoFront (клавиатура).</param>
         public PluginConfiguratorModel(IViewManager viewManager)
+            : base(viewManager)
         {
-            _viewManager = viewManager;
-
             RunLoadingOperation(() =>
             {
                 var config = new PluginConfigLoader().Load();
@@ -224,39 +221,6 @@ namespace Plugin.SailPlay.App.Wpf.Models.Config
                     Log.Error(e, e.Message);
                 }
             });
-        }
-
-        /// <summary>
-        /// Не применять настройки.
-        /// </summary>
-        internal void Cancel() => Close();
-
-        /// <summary>
-        /// Показать клавиатуру для ввода значения.
-        /// </summary>
-        /// <param name="titleKey">Ключ строки заголовка.</param>
-        /// <param name="value">Текущее значение.</param>
-        /// <returns>Введённое значение.</returns>
-        private string ShowKeyboard(string titleKey, string value)
-        {
-            try
-            {
-                return KeyboardHelper.ShowKeyboard(_viewManager, ViewModel.Window,
-                    CultureHelper.GetCultureString(titleKey), value);
-            }
-            catch (Exception e)
-            {
-                Log.Error(e, e.Message);
-                return value;
-            }
-        }
-
-        /// <summary>
-        /// Закрыть окно.
-        /// </summary>
-        private void Close()
-        {
-            ViewModel.Window.Dispatcher.Invoke(() => ViewModel.Window.Close());
         }
 
         #endregion Methods

@@ -2,7 +2,6 @@ using Clients.SailPlay.Base;
 using Clients.SailPlay.Models;
 using Plugin.SailPlay.App.Helpers;
 using Plugin.SailPlay.App.Helpers.Config;
-using Plugin.SailPlay.App.Wpf.Base;
 using Plugin.SailPlay.App.Wpf.Views.Config;
 using Resto.Front.Api.UI;
 using Serilog;
@@ -13,9 +12,8 @@ namespace Plugin.SailPlay.App.Wpf.Models.Config
     /// <summary>
     /// Модель окна настройки SailPlay.
     /// </summary>
-    public class SailPlayConfiguratorModel : BaseModel
+    public class SailPlayConfiguratorModel : ConfiguratorModel
     {
-        private readonly IViewManager _viewManager;
         private string _server;
         private string _pinCode;
         private string _storeDepartmentId;
@@ -90,9 +88,8 @@ namespace Plugin.SailPlay.App.Wpf.Models.Config
         /// </summary>
         /// <param name="viewManager">Интерфейс iikoFront (клавиатура).</param>
         public SailPlayConfiguratorModel(IViewManager viewManager)
+            : base(viewManager)
         {
-            _viewManager = viewManager;
-
             RunLoadingOperation(() =>
             {
                 var config = new SailPlayConfigLoader().Load();
@@ -175,39 +172,6 @@ namespace Plugin.SailPlay.App.Wpf.Models.Config
                     Log.Error(e, e.Message);
                 }
             });
-        }
-
-        /// <summary>
-        /// Не применять настройки.
-        /// </summary>
-        internal void Cancel() => Close();
-
-        /// <summary>
-        /// Показать клавиатуру для ввода значения.
-        /// </summary>
-        /// <param name="titleKey">Ключ строки заголовка.</param>
-        /// <param name="value">Текущее значение.</param>
-        /// <returns>Введённое значение.</returns>
-        private string ShowKeyboard(string titleKey, string value)
-        {
-            try
-            {
-                return KeyboardHelper.ShowKeyboard(_viewManager, ViewModel.Window,
-                    CultureHelper.GetCultureString(titleKey), value);
-            }
-            catch (Exception e)
-            {
-                Log.Error(e, e.Message);
-                return value;
-            }
-        }
-
-        /// <summary>
-        /// Закрыть окно.
-        /// </summary>
-        private void Close()
-        {
-            ViewModel.Window.Dispatcher.Invoke(() => ViewModel.Window.Close());
         }
 
         #endregion Methods
