@@ -62,6 +62,12 @@ internal static class Program
             Console.WriteLine($"  payment {payment.Type.Name}: {payment.Sum}");
         }
 
+        // The handler closes the plug-in's window at the end; windows need WPF, which Mono lacks.
+        foreach (var error in front.HandlerErrors)
+        {
+            Console.WriteLine($"  handler failed after its work (no WPF here): {error.GetType().Name}");
+        }
+
         front.CloseOrder(order);
         WaitFor(() => SailPlayStore.Purchases.Any(item => item.OrderId.EndsWith(order.Id.ToString())));
 
@@ -90,11 +96,6 @@ internal static class Program
         Console.WriteLine($"Guest {phone}: {SailPlayStore.Users[0].Points} points left.");
         Console.WriteLine($"MTS Premium history: {MtsPremiumStore.History.Count} item(s).");
         Console.WriteLine($"MTS Cashback notifications: {string.Join(", ", MtsCashbackStore.Notifications.Select(item => item.Promocode))}");
-
-        foreach (var error in front.HandlerErrors)
-        {
-            Console.WriteLine($"Handler failed: {error.GetType().Name}: {error.Message}");
-        }
 
         plugin.Dispose();
 
