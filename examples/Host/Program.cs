@@ -6,6 +6,7 @@ using Clients.MtsPremium.Models;
 using Clients.NorvimexDelivery.Models;
 using Clients.SailPlay.Models;
 using Plugin.SailPlay;
+using Plugin.SailPlay.App.Extensions;
 using Plugin.SailPlay.App.Extensions.Order.Mts;
 using Plugin.SailPlay.App.Extensions.Order.SailPlay;
 using CheckinData = Plugin.SailPlay.App.Models.CheckinData;
@@ -34,7 +35,13 @@ internal static class Program
         var croissant = new Product { Name = "Croissant", Price = 120m };
         front.Products.AddRange(new[] { cappuccino, syrup, croissant });
 
-        // The services: a guest with points, a promocode, an MTS Premium client and a delivery's calc id.
+        // The services: this terminal's point of sale and location, a guest with points, a promocode, an MTS Premium client
+        // and a delivery's calc id; the terminal's SailPlay and MTS config files point at them.
+        SailPlayStore.PointsOfSale.Add(new PointOfSale { DepartmentId = "1", DepartmentKey = "2", PinCode = "1234", Address = "Cafe" });
+        MtsPremiumStore.Locations.Add("cafe-location");
+        File.WriteAllText(Path.Combine(configs, "sail_play_config.xml"),
+            new SailPlayConfig { Server = "https://sailplay.example", StoreDepartmentId = "1", StoreDepartmentKey = "2", PinCode = "1234" }.ToXml());
+        File.WriteAllText(Path.Combine(configs, "mts_config.xml"), new MtsConfig { LocationId = "cafe-location", AuthorizationToken = "token" }.ToXml());
         const string phone = "79991234567";
         SailPlayStore.Users.Add(new SailPlayUser { Phone = phone, CardNumber = "1234567", FirstName = "Anna", Points = 100 });
         SailPlayStore.Promocodes.Add(new Promocode { Number = "COFFEE10", DiscountPercent = 10, CanBeApplied = true });
@@ -94,7 +101,7 @@ internal static class Program
         }
 
         Console.WriteLine($"Guest {phone}: {SailPlayStore.Users[0].Points} points left.");
-        Console.WriteLine($"MTS Premium history: {MtsPremiumStore.History.Count} item(s).");
+        Console.WriteLine($"MTS Premium history: {string.Join(", ", MtsPremiumStore.History.Select(item => $"order {item.OrderId} at {item.LocationId}"))}");
         Console.WriteLine($"MTS Cashback notifications: {string.Join(", ", MtsCashbackStore.Notifications.Select(item => item.Promocode))}");
 
         plugin.Dispose();

@@ -45,6 +45,7 @@ namespace Plugin.SailPlay.Tests
         [Fact]
         public void SailPlayConfig_IsMadeFromThePluginConfig_UntilItHasItsOwnFile()
         {
+            File.Delete(Path.Combine(ConfigsDirectory, "sail_play_config.xml"));
             new PluginConfigLoader().Save(new PluginConfig { SailPlayServer = "https://sailplay.test", PinCode = 1234, StoreDepartmentId = 5, StoreDepartmentKey = 6 });
 
             var config = new SailPlayConfigLoader().Load();
@@ -59,6 +60,7 @@ namespace Plugin.SailPlay.Tests
         [Fact]
         public void MtsConfigs_WithoutToken_FallBack()
         {
+            File.Delete(Path.Combine(ConfigsDirectory, "mts_config.xml"));
             new MtsCashbackConfigLoader().Save(new MtsCashbackConfig { Server = "https://cashback.test" });
 
             Assert.Equal("https://freecom-app.mts.ru/i/certificateservice", new MtsCashbackConfigLoader().Load().Server);

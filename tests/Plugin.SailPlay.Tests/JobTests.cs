@@ -86,6 +86,9 @@ namespace Plugin.SailPlay.Tests
             var purchase = WaitFor(() => FindPurchase(delivery));
             Assert.Equal("calc-1", purchase.CalculationId);
             Assert.Equal(Phone, purchase.Phone);
+
+            Assert.True(Front.TryDeleteOrder(delivery));
+            Assert.Null(FindPurchase(delivery));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using Clients.MtsCashback.Models;
 using Clients.MtsPremium.Models;
 using Clients.NorvimexDelivery.Models;
 using Clients.SailPlay.Models;
+using Plugin.SailPlay.App.Extensions;
 using Plugin.SailPlay.App.Extensions.Order.SailPlay;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Host;
@@ -22,6 +23,7 @@ namespace Plugin.SailPlay.Tests
     public abstract class PluginTest : IDisposable
     {
         protected const string Phone = "79991234567";
+        protected const string MtsLocation = "location-1";
 
         protected readonly string ConfigsDirectory = Path.Combine(Path.GetTempPath(), "sailplay-tests-" + Guid.NewGuid().ToString("N"));
         protected readonly InMemoryFront Front;
@@ -45,6 +47,13 @@ namespace Plugin.SailPlay.Tests
             Front.Products.AddRange(new[] { Coffee, Syrup });
             SailPlayStore.Users.Add(new SailPlayUser { Phone = Phone, CardNumber = "1234567", Points = 100 });
             SailPlayStore.Promocodes.Add(new Promocode { Number = "COFFEE10", DiscountPercent = 10, CanBeApplied = true });
+
+            // What a configured terminal has: its SailPlay point of sale and MTS location, and their config files.
+            SailPlayStore.PointsOfSale.Add(new PointOfSale { DepartmentId = "1", DepartmentKey = "2", PinCode = "1234" });
+            MtsPremiumStore.Locations.Add(MtsLocation);
+            File.WriteAllText(Path.Combine(ConfigsDirectory, "sail_play_config.xml"),
+                new SailPlayConfig { Server = "https://sailplay.test", StoreDepartmentId = "1", StoreDepartmentKey = "2", PinCode = "1234" }.ToXml());
+            File.WriteAllText(Path.Combine(ConfigsDirectory, "mts_config.xml"), new MtsConfig { LocationId = MtsLocation, AuthorizationToken = "token" }.ToXml());
 
             Plugin = new SailPlayFrontPlugin();
         }

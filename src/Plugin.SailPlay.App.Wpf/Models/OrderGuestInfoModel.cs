@@ -384,6 +384,8 @@ namespace Plugin.SailPlay.App.Wpf.Models
                     Order.ClearPromocodeData(_operationService);
                 }
             }
+
+            RefreshCommands();
         }
 
         /// <summary>

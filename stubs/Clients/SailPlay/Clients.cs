@@ -17,6 +17,9 @@ namespace Clients.SailPlay.Clients
     /// <summary>SailPlay answers: a 200 whose content carries the status.</summary>
     internal static class SailPlayReply
     {
+        /// <summary>What SailPlay answers to a point of sale that may not log in.</summary>
+        public const string WrongPointOfSale = "Wrong store department or pin code";
+
         public static RestResponse<T> Error<T>(string message) where T : BaseSailPlayResponceContent, new()
         {
             return Reply.Ok(new T { Status = ResponceStatus.Error, Message = message });
@@ -45,6 +48,26 @@ namespace Clients.SailPlay.Clients
         }
     }
 
+    /// <summary>A SailPlay client: it answers only the point of sale its config logs in as.</summary>
+    public abstract class SailPlayClient
+    {
+        private readonly ISailPlayConfig _config;
+
+        protected SailPlayClient(ISailPlayConfig config)
+        {
+            _config = config;
+        }
+
+        /// <summary>Does the work on the store, or answers Login's error when the config matches no point of sale.</summary>
+        protected RestResponse<T> Answer<T>(Func<RestResponse<T>> work) where T : BaseSailPlayResponceContent, new()
+        {
+            lock (SailPlayStore.Sync)
+            {
+                return SailPlayStore.FindPointOfSale(_config) == null ? SailPlayReply.Error<T>(SailPlayReply.WrongPointOfSale) : work();
+            }
+        }
+    }
+
     public class LoginClient : ILoginClient
     {
         public LoginClient(ISailPlayConfig config)
@@ -55,33 +78,32 @@ namespace Clients.SailPlay.Clients
         {
             lock (SailPlayStore.Sync)
             {
-                var point = SailPlayStore.PointsOfSale.FirstOrDefault(item => item.DepartmentId == config.StoreDepartmentId
-                                                                             && item.DepartmentKey == config.StoreDepartmentKey
-                                                                             && item.PinCode == config.PinCode);
+                var point = SailPlayStore.FindPointOfSale(config);
                 return point == null
-                    ? SailPlayReply.Error<LoginResponceContent>("Wrong store department or pin code")
+                    ? SailPlayReply.Error<LoginResponceContent>(SailPlayReply.WrongPointOfSale)
                     : Reply.Ok(new LoginResponceContent { Address = point.Address });
             }
         }
     }
 
-    public class UserClient : IUserClient
+    public class UserClient : SailPlayClient, IUserClient
     {
         public UserClient(ISailPlayConfig config)
+            : base(config)
         {
         }
 
         public RestResponse<UserInfoResponceContent> GetUserInfo(KeyValuePair<UserIdParam, object> user)
         {
-            lock (SailPlayStore.Sync)
+            return Answer(() =>
             {
                 return SailPlayReply.Info(SailPlayStore.FindUser(user));
-            }
+            });
         }
 
         public RestResponse<UserInfoResponceContent> UpdateUser(KeyValuePair<UserIdParam, object> user, Dictionary<UpdateUserParam, object> values)
         {
-            lock (SailPlayStore.Sync)
+            return Answer(() =>
             {
                 var found = SailPlayStore.FindUser(user);
                 foreach (var item in values.Where(item => found != null && item.Value != null))
@@ -107,12 +129,12 @@ namespace Clients.SailPlay.Clients
                 }
 
                 return SailPlayReply.Info(found);
-            }
+            });
         }
 
         public RestResponse<BaseSailPlayResponceContent> AddCustomVar(string phone, string name, string value)
         {
-            lock (SailPlayStore.Sync)
+            return Answer(() =>
             {
                 var found = SailPlayStore.FindUser(SailPlayReply.ByPhone(phone));
                 if (found == null)
@@ -122,12 +144,12 @@ namespace Clients.SailPlay.Clients
 
                 found.CustomVars[name] = value;
                 return Reply.Ok(new BaseSailPlayResponceContent());
-            }
+            });
         }
 
         public RestResponse<UserInfoResponceContent> AddUser(string phone, string cardNumber)
         {
-            lock (SailPlayStore.Sync)
+            return Answer(() =>
             {
                 if (string.IsNullOrWhiteSpace(phone) || SailPlayStore.FindUser(SailPlayReply.ByPhone(phone)) != null)
                 {
@@ -142,12 +164,12 @@ namespace Clients.SailPlay.Clients
                 var user = new SailPlayUser { Phone = phone, CardNumber = string.IsNullOrWhiteSpace(cardNumber) ? null : cardNumber };
                 SailPlayStore.Users.Add(user);
                 return SailPlayReply.Info(user);
-            }
+            });
         }
 
         public RestResponse<UserInfoResponceContent> AddCard(string phone, string cardNumber)
         {
-            lock (SailPlayStore.Sync)
+            return Answer(() =>
             {
                 var user = SailPlayStore.FindUser(SailPlayReply.ByPhone(phone));
                 if (user == null)
@@ -162,44 +184,44 @@ namespace Clients.SailPlay.Clients
 
                 user.CardNumber = cardNumber;
                 return SailPlayReply.Info(user);
-            }
+            });
         }
     }
 
-    public class SenderClient : ISenderClient
+    public class SenderClient : SailPlayClient, ISenderClient
     {
         private static readonly Random Random = new Random();
 
         public SenderClient(ISailPlayConfig config)
+            : base(config)
         {
         }
 
         public RestResponse<SmsCodeResponceContent> SendSmsCode(string phone)
         {
-            lock (SailPlayStore.Sync)
+            return Answer(() =>
             {
                 if (string.IsNullOrWhiteSpace(phone))
                 {
                     return SailPlayReply.Error<SmsCodeResponceContent>("Phone is empty");
                 }
 
-                var code = Random.Next(10000).ToString("D4", CultureInfo.InvariantCulture);
-                SailPlayStore.SentSmsCodes[phone] = code;
-                return Reply.Ok(new SmsCodeResponceContent { SmsCode = code });
-            }
+                return Reply.Ok(new SmsCodeResponceContent { SmsCode = Random.Next(10000).ToString("D4", CultureInfo.InvariantCulture) });
+            });
         }
     }
 
-    public class PurchaseClient : IPurchaseClient
+    public class PurchaseClient : SailPlayClient, IPurchaseClient
     {
         public PurchaseClient(ISailPlayConfig config)
+            : base(config)
         {
         }
 
         /// <summary>Prices the cart: the applicable promocodes among the certificates give their percent off each position.</summary>
         public RestResponse<CalcResponceContent> Calc(Dictionary<CalcParam, object> parameters)
         {
-            lock (SailPlayStore.Sync)
+            return Answer(() =>
             {
                 var phone = Get(parameters, CalcParam.UserPhone) as string;
                 if (!string.IsNullOrEmpty(phone) && SailPlayStore.FindUser(SailPlayReply.ByPhone(phone)) == null)
@@ -221,23 +243,14 @@ namespace Clients.SailPlay.Clients
 
                 percent = Math.Min(percent, 100m);
                 var cart = Get(parameters, CalcParam.Products) as Dictionary<int, Product> ?? new Dictionary<int, Product>();
-                var positions = cart.Select(item => new CalcPosition
-                {
-                    Num = item.Key,
-                    Sku = item.Value.Sku,
-                    Quantity = item.Value.Quantity,
-                    Price = item.Value.Price,
-                    Discount = Math.Round(item.Value.Price * percent / 100m, 2)
-                }).ToList();
-
-                return Reply.Ok(new CalcResponceContent { Positions = positions, TotalDiscount = positions.Sum(item => item.Discount) });
-            }
+                return Reply.Ok(new CalcResponceContent { TotalDiscount = cart.Values.Sum(item => Math.Round(item.Price * percent / 100m, 2)) });
+            });
         }
 
         /// <summary>Records the purchase and takes the points spent from the guest.</summary>
         public RestResponse<BaseSailPlayResponceContent> CreatePurchase(Dictionary<CreatePurchaseParam, object> parameters, KeyValuePair<UserIdParam, object>? user = null)
         {
-            lock (SailPlayStore.Sync)
+            return Answer(() =>
             {
                 var orderId = Get(parameters, CreatePurchaseParam.order_id)?.ToString();
                 if (string.IsNullOrEmpty(orderId) || SailPlayStore.Purchases.Any(item => item.OrderId == orderId))
@@ -278,13 +291,13 @@ namespace Clients.SailPlay.Clients
                 });
 
                 return Reply.Ok(new BaseSailPlayResponceContent());
-            }
+            });
         }
 
         /// <summary>Removes the purchase and gives its points back.</summary>
         public RestResponse<DeletedPurchaseResponceContent> DeletePurchase(string orderId)
         {
-            lock (SailPlayStore.Sync)
+            return Answer(() =>
             {
                 var purchase = SailPlayStore.Purchases.FirstOrDefault(item => item.OrderId == orderId);
                 if (purchase == null)
@@ -300,7 +313,7 @@ namespace Clients.SailPlay.Clients
                 }
 
                 return Reply.Ok(new DeletedPurchaseResponceContent());
-            }
+            });
         }
 
         private static object Get<TKey>(Dictionary<TKey, object> parameters, TKey key)
@@ -309,21 +322,22 @@ namespace Clients.SailPlay.Clients
         }
     }
 
-    public class PromocodeClient : IPromocodeClient
+    public class PromocodeClient : SailPlayClient, IPromocodeClient
     {
         public PromocodeClient(ISailPlayConfig config)
+            : base(config)
         {
         }
 
         public RestResponse<PromocodesResponceContent> SearchPromocode(string number, KeyValuePair<UserIdParam, object> user)
         {
-            lock (SailPlayStore.Sync)
+            return Answer(() =>
             {
                 var promocode = SailPlayStore.FindPromocode(number);
                 return promocode == null
                     ? SailPlayReply.Error<PromocodesResponceContent>("Promocode not found")
                     : Reply.Ok(new PromocodesResponceContent { Promocodes = new List<Promocode> { promocode } });
-            }
+            });
         }
     }
 }

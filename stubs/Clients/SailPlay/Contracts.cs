@@ -118,23 +118,7 @@ namespace Clients.SailPlay.ResponceContent
 
     public class CalcResponceContent : BaseSailPlayResponceContent
     {
-        public List<CalcPosition> Positions { get; set; }
-
         public decimal TotalDiscount { get; set; }
-    }
-
-    /// <summary>A priced cart position; Num is the cart key.</summary>
-    public class CalcPosition
-    {
-        public int Num { get; set; }
-
-        public string Sku { get; set; }
-
-        public decimal Quantity { get; set; }
-
-        public decimal Price { get; set; }
-
-        public decimal Discount { get; set; }
     }
 
     public class DeletedPurchaseResponceContent : BaseSailPlayResponceContent

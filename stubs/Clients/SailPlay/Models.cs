@@ -131,9 +131,6 @@ namespace Clients.SailPlay.Models
 
         public static List<SailPlayPurchase> Purchases { get; } = new List<SailPlayPurchase>();
 
-        /// <summary>Last SMS code sent to each phone.</summary>
-        public static Dictionary<string, string> SentSmsCodes { get; } = new Dictionary<string, string>();
-
         public static void Reset()
         {
             lock (Sync)
@@ -142,7 +139,6 @@ namespace Clients.SailPlay.Models
                 Promocodes.Clear();
                 PointsOfSale.Clear();
                 Purchases.Clear();
-                SentSmsCodes.Clear();
             }
         }
 
@@ -155,6 +151,13 @@ namespace Clients.SailPlay.Models
             }
 
             return Users.FirstOrDefault(user => (id.Key == UserIdParam.Phone ? user.Phone : user.CardNumber) == value);
+        }
+
+        internal static PointOfSale FindPointOfSale(ISailPlayConfig config)
+        {
+            return PointsOfSale.FirstOrDefault(item => item.DepartmentId == config.StoreDepartmentId
+                                                       && item.DepartmentKey == config.StoreDepartmentKey
+                                                       && item.PinCode == config.PinCode);
         }
 
         internal static Promocode FindPromocode(string number)

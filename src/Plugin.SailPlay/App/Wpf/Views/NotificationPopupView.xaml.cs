@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Plugin.SailPlay.App.Helpers;
 using Plugin.SailPlay.App.Wpf.Base;
 using Plugin.SailPlay.App.Wpf.ViewModels;
 using Plugin.SailPlay.App.Wpf.Models;
@@ -14,6 +15,7 @@ namespace Plugin.SailPlay.App.Wpf.Views
         public NotificationPopupView()
         {
             InitializeComponent();
+            CultureHelper.SetLanguageDictionary(this);
         }
 
         /// <summary>
