@@ -2,7 +2,6 @@
 // Plugin.SailPlay's NinjectController and PluginContextModule call, written from how they call them.
 using Ninject.Activation;
 using Ninject.Modules;
-using Ninject.Syntax;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,17 +11,15 @@ namespace Ninject
     /// <summary>DI-контекст: получает сервисы по их привязкам.</summary>
     public interface IKernel
     {
-        IBindingToSyntax<T> Bind<T>();
+        Binding<T> Bind<T>();
 
-        object Get(Type service);
+        T Get<T>();
     }
 
     /// <summary>Ядро, загружающее привязки модулей.</summary>
-    public class StandardKernel : IKernel
+    public class StandardKernel : IKernel, IContext
     {
-        private readonly Dictionary<Type, Binding> _bindings = new Dictionary<Type, Binding>();
-
-        public StandardKernel(params INinjectModule[] modules)
+        public StandardKernel(params NinjectModule[] modules)
         {
             foreach (var module in modules)
             {
@@ -30,122 +27,51 @@ namespace Ninject
             }
         }
 
-        public IBindingToSyntax<T> Bind<T>()
-        {
-            var binding = new Binding(this);
-            _bindings[typeof(T)] = binding;
-            return new BindingSyntax<T>(binding);
-        }
+        /// <summary>Таблица привязок: сервис и способ его получить.</summary>
+        internal Dictionary<Type, Func<object>> Bindings { get; } = new Dictionary<Type, Func<object>>();
 
-        public object Get(Type service)
-        {
-            if (_bindings.TryGetValue(service, out var binding))
-            {
-                return binding.Resolve();
-            }
+        IKernel IContext.Kernel => this;
 
-            if (!service.IsAbstract && !service.IsInterface)
-            {
-                return Create(service);
-            }
+        public Binding<T> Bind<T>() => new Binding<T>(this);
 
-            throw new ActivationException($"No binding for {service}.");
-        }
+        public T Get<T>() => (T)Get(typeof(T));
 
+        private object Get(Type service) => Bindings[service]();
+
+        /// <summary>Создает реализацию через ее конструктор, получая его параметры из ядра.</summary>
         internal object Create(Type type)
         {
-            var constructor = type.GetConstructors()
-                .OrderByDescending(item => item.GetParameters().Length)
-                .First();
-            var arguments = constructor.GetParameters().Select(item => Get(item.ParameterType)).ToArray();
-            return constructor.Invoke(arguments);
+            var constructor = type.GetConstructors().OrderByDescending(item => item.GetParameters().Length).First();
+            return constructor.Invoke(constructor.GetParameters().Select(item => Get(item.ParameterType)).ToArray());
         }
     }
 
-    /// <summary>Ошибка получения сервиса.</summary>
-    public class ActivationException : Exception
-    {
-        public ActivationException(string message) : base(message)
-        {
-        }
-    }
-
-    /// <summary>Методы получения сервисов.</summary>
-    public static class ResolutionExtensions
-    {
-        public static T Get<T>(this IKernel kernel) => (T)kernel.Get(typeof(T));
-    }
-
-    internal sealed class Binding
+    /// <summary>Привязка сервиса <typeparamref name="T"/>.</summary>
+    public sealed class Binding<T>
     {
         private readonly StandardKernel _kernel;
-        private readonly object _lock = new object();
-        private bool _resolved;
-        private object _instance;
 
-        public Binding(StandardKernel kernel)
+        internal Binding(StandardKernel kernel)
         {
             _kernel = kernel;
         }
 
-        public Func<IContext, object> Provider { get; set; }
-
-        public bool IsSingleton { get; set; }
-
-        public object Resolve()
+        public Binding<T> To<TImplementation>() where TImplementation : T
         {
-            if (!IsSingleton)
-            {
-                return Provider(new Context(_kernel));
-            }
-
-            lock (_lock)
-            {
-                if (!_resolved)
-                {
-                    _instance = Provider(new Context(_kernel));
-                    _resolved = true;
-                }
-
-                return _instance;
-            }
-        }
-    }
-
-    internal sealed class Context : IContext
-    {
-        public Context(IKernel kernel)
-        {
-            Kernel = kernel;
-        }
-
-        public IKernel Kernel { get; }
-    }
-
-    internal sealed class BindingSyntax<T> : IBindingToSyntax<T>, IBindingWhenInNamedWithOrOnSyntax<T>
-    {
-        private readonly Binding _binding;
-
-        public BindingSyntax(Binding binding)
-        {
-            _binding = binding;
-        }
-
-        public IBindingWhenInNamedWithOrOnSyntax<T> To<TImplementation>() where TImplementation : T
-        {
-            _binding.Provider = context => ((StandardKernel)context.Kernel).Create(typeof(TImplementation));
+            _kernel.Bindings[typeof(T)] = () => _kernel.Create(typeof(TImplementation));
             return this;
         }
 
-        public IBindingWhenInNamedWithOrOnSyntax<T> ToMethod(Func<IContext, T> method)
+        public Binding<T> ToMethod(Func<IContext, T> method)
         {
-            _binding.Provider = context => method(context);
+            _kernel.Bindings[typeof(T)] = () => method(_kernel);
             return this;
         }
 
         public void InSingletonScope()
         {
-            _binding.IsSingleton = true;
+            var instance = new Lazy<object>(_kernel.Bindings[typeof(T)]);
+            _kernel.Bindings[typeof(T)] = () => instance.Value;
         }
     }
 }
@@ -159,53 +85,24 @@ namespace Ninject.Activation
     }
 }
 
-namespace Ninject.Syntax
-{
-    /// <summary>Выбор реализации привязки.</summary>
-    public interface IBindingToSyntax<T>
-    {
-        IBindingWhenInNamedWithOrOnSyntax<T> To<TImplementation>() where TImplementation : T;
-
-        IBindingWhenInNamedWithOrOnSyntax<T> ToMethod(Func<IContext, T> method);
-    }
-
-    /// <summary>Выбор области жизни привязки.</summary>
-    public interface IBindingWhenInNamedWithOrOnSyntax<T>
-    {
-        void InSingletonScope();
-    }
-}
-
 namespace Ninject.Modules
 {
-    /// <summary>Модуль привязок.</summary>
-    public interface INinjectModule : IDisposable
-    {
-        void OnLoad(IKernel kernel);
-    }
-
     /// <summary>Базовый модуль привязок: <see cref="Load"/> объявляет привязки в <see cref="Kernel"/>.</summary>
-    public abstract class NinjectModule : INinjectModule
+    public abstract class NinjectModule : IDisposable
     {
         public IKernel Kernel { get; private set; }
 
         public abstract void Load();
 
-        public void OnLoad(IKernel kernel)
+        internal void OnLoad(IKernel kernel)
         {
             Kernel = kernel;
             Load();
         }
 
-        protected IBindingToSyntax<T> Bind<T>() => Kernel.Bind<T>();
+        protected Binding<T> Bind<T>() => Kernel.Bind<T>();
 
         public void Dispose()
-        {
-            Dispose(true);
-            GC.SuppressFinalize(this);
-        }
-
-        protected virtual void Dispose(bool disposing)
         {
             Kernel = null;
         }

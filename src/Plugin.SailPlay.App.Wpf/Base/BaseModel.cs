@@ -35,15 +35,9 @@ namespace Plugin.SailPlay.App.Wpf.Base
                 {
                     _loadingMessage = value;
                     OnPropertyChanged(nameof(LoadingMessage));
-                    OnPropertyChanged(nameof(IsLoading));
                 }
             }
         }
-
-        /// <summary>
-        /// Выполняется ли операция.
-        /// </summary>
-        public bool IsLoading => !string.IsNullOrWhiteSpace(LoadingMessage);
 
         /// <summary>
         /// Сообщает об изменении свойства.

@@ -50,11 +50,6 @@ namespace Plugin.SailPlay.App.Wpf.Base
         public string LoadingMessage => _model?.LoadingMessage;
 
         /// <summary>
-        /// Выполняется ли операция модели.
-        /// </summary>
-        public bool IsLoading => _model?.IsLoading ?? false;
-
-        /// <summary>
         /// Сообщает об изменении свойства.
         /// </summary>
         /// <param name="propertyName">Имя свойства.</param>

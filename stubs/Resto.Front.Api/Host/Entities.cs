@@ -1,4 +1,5 @@
-// Stand-in for the iikoFront API (Resto.Front.Api): the in-memory host's entities (no iikoFront code; plain data).
+// Stand-in for iikoFront itself, the host program that loads the plug-in (not its API): the in-memory host's entities
+// (no iikoFront code; plain data).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,5 @@
-// Stand-in for the iikoFront API (Resto.Front.Api): a plain in-memory host (no screens) that the example and the tests drive.
+// Stand-in for iikoFront itself, the host program that loads the plug-in (not its API): a plain in-memory host (no screens)
+// that the example and the tests drive.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,33 +25,12 @@ namespace Resto.Front.Api.Host
     public sealed class InMemoryFront : IOperationService, INotificationService, IPluginIntegrationService, ILog, IServiceProvider
     {
         private readonly List<Order> _orders = new List<Order>();
-        private readonly Notifier<EntityChangedEventArgs<IOrder>> _orderChanged;
-        private readonly Notifier<EntityChangedEventArgs<IDeliveryOrder>> _deliveryOrderChanged;
-        private readonly Notifier<(IOrder, Guid, IUser)> _orderStorned;
-        private readonly Notifier<(IOrder, IUser, IViewManager)> _beforeDeleteOrder;
-        private readonly Notifier<(IOrder, IPointOfSale, IOperationService, IViewManager, INavigatingToPaymentScreenOperationContext)> _navigatingToPaymentScreen;
-        private readonly Notifier<IScreen> _screenChanged;
-        private readonly Notifier<(IReceiptPrinter, IViewManager)> _cafeSessionOpening;
-        private readonly Notifier<(IReceiptPrinter, IViewManager)> _cafeSessionClosing;
-        private readonly Notifier<(CultureInfo, CultureInfo)> _cultureChanged;
-        private readonly Notifier<(string, IOrder, IOperationService, IViewManager)> _barcodeScanned;
-        private readonly List<(string Caption, Action Press)> _buttons = new List<(string, Action)>();
         private bool _cafeSessionOpen;
         private int _lastNumber;
 
         public InMemoryFront(string configsDirectoryPath)
         {
             ConfigsDirectoryPath = configsDirectoryPath;
-            _orderChanged = new Notifier<EntityChangedEventArgs<IOrder>>(HandlerErrors);
-            _deliveryOrderChanged = new Notifier<EntityChangedEventArgs<IDeliveryOrder>>(HandlerErrors);
-            _orderStorned = new Notifier<(IOrder, Guid, IUser)>(HandlerErrors);
-            _beforeDeleteOrder = new Notifier<(IOrder, IUser, IViewManager)>(HandlerErrors);
-            _navigatingToPaymentScreen = new Notifier<(IOrder, IPointOfSale, IOperationService, IViewManager, INavigatingToPaymentScreenOperationContext)>(HandlerErrors);
-            _screenChanged = new Notifier<IScreen>(HandlerErrors);
-            _cafeSessionOpening = new Notifier<(IReceiptPrinter, IViewManager)>(HandlerErrors);
-            _cafeSessionClosing = new Notifier<(IReceiptPrinter, IViewManager)>(HandlerErrors);
-            _cultureChanged = new Notifier<(CultureInfo, CultureInfo)>(HandlerErrors);
-            _barcodeScanned = new Notifier<(string, IOrder, IOperationService, IViewManager)>(HandlerErrors);
             PluginContext.Operations = this;
             PluginContext.Notifications = this;
             PluginContext.Integration = this;
@@ -68,11 +48,7 @@ namespace Resto.Front.Api.Host
         public Guid TerminalId { get; set; } = Guid.NewGuid();
         public Guid TerminalsGroupId { get; set; } = Guid.NewGuid();
         public CultureInfo UICulture { get; set; } = new CultureInfo("ru-RU");
-        /// <summary>The order open in the order editor (null: none).</summary>
-        public IOrder CurrentOrder { get; set; }
         public ViewManager ViewManager { get; } = new ViewManager();
-        /// <summary>Messages shown: (Error|Notification|Warning, text).</summary>
-        public List<(string Level, string Text)> Messages { get; } = new List<(string, string)>();
         /// <summary>What event and button handlers threw (iikoFront catches it).</summary>
         public List<Exception> HandlerErrors { get; } = new List<Exception>();
 
@@ -179,10 +155,10 @@ namespace Resto.Front.Api.Host
         /// <summary>Raises OrderChanged (Updated), and DeliveryOrderChanged for a delivery order.</summary>
         public void RaiseOrderChanged(IOrder order)
         {
-            _orderChanged.Raise(new EntityChangedEventArgs<IOrder>(order, EntityEventType.Updated));
+            Raise(OrderChanged, new EntityChangedEventArgs<IOrder>(order, EntityEventType.Updated));
             if (order is IDeliveryOrder delivery)
             {
-                _deliveryOrderChanged.Raise(new EntityChangedEventArgs<IDeliveryOrder>(delivery, EntityEventType.Updated));
+                Raise(DeliveryOrderChanged, new EntityChangedEventArgs<IDeliveryOrder>(delivery, EntityEventType.Updated));
             }
         }
 
@@ -200,14 +176,14 @@ namespace Resto.Front.Api.Host
         {
             var o = Find(order.Id);
             o.Status = OrderStatus.Deleted;
-            _orderStorned.Raise((o, Guid.Empty, user));
+            Raise(OrderStorned, (o, Guid.Empty, user));
         }
 
         /// <summary>Raises BeforeDeleteOrder; unless a handler cancelled, deletes the order. False: cancelled.</summary>
         public bool TryDeleteOrder(IOrder order, User user = null)
         {
             var o = Find(order.Id);
-            if (_beforeDeleteOrder.Raise((o, user, ViewManager)))
+            if (Raise(BeforeDeleteOrder, (o, user, ViewManager)))
             {
                 return false;
             }
@@ -220,67 +196,25 @@ namespace Resto.Front.Api.Host
         /// <summary>Raises NavigatingToPaymentScreen for the order. False: a handler cancelled the navigation.</summary>
         public bool TryNavigateToPaymentScreen(IOrder order)
         {
-            return !_navigatingToPaymentScreen.Raise((Find(order.Id), null, this, ViewManager, null));
-        }
-
-        /// <summary>Opens the order in the order editor (null: another screen) and raises ScreenChanged.</summary>
-        public void ChangeScreen(IOrder orderInEditor)
-        {
-            CurrentOrder = orderInEditor;
-            _screenChanged.Raise(orderInEditor == null ? (IScreen)new Screen() : new OrderEditScreen { Order = orderInEditor });
+            return !Raise(NavigatingToPaymentScreen, (Find(order.Id), null, this, ViewManager, null));
         }
 
         public void OpenCafeSession()
         {
             _cafeSessionOpen = true;
-            _cafeSessionOpening.Raise((null, ViewManager));
+            Raise(CafeSessionOpening, (null, ViewManager));
         }
 
         public void CloseCafeSession()
         {
-            _cafeSessionClosing.Raise((null, ViewManager));
+            Raise(CafeSessionClosing, (null, ViewManager));
             _cafeSessionOpen = false;
         }
 
-        /// <summary>Scans a barcode in the order editor (<see cref="CurrentOrder"/>). True: a handler took it.</summary>
-        public bool ScanBarcode(string barcode)
+        /// <summary>Raises the notification; what its handlers throw goes to <see cref="HandlerErrors"/>. True: a handler took the value or cancelled.</summary>
+        private bool Raise<T>(IObservable<T> notification, T value)
         {
-            return _barcodeScanned.Raise((barcode, CurrentOrder, this, ViewManager));
-        }
-
-        /// <summary>Sets <see cref="UICulture"/> and raises CurrentCultureChanged.</summary>
-        public void ChangeCulture(CultureInfo culture)
-        {
-            var old = UICulture;
-            UICulture = culture;
-            _cultureChanged.Raise((old, culture));
-        }
-
-        /// <summary>Presses the buttons with that caption (order editor buttons act on <see cref="CurrentOrder"/>). False: none.</summary>
-        public bool PressButton(string caption)
-        {
-            Action[] presses;
-            lock (_buttons)
-            {
-                presses = _buttons.Where(b => b.Caption == caption).Select(b => b.Press).ToArray();
-            }
-
-            foreach (var press in presses)
-            {
-                try
-                {
-                    press();
-                }
-                catch (Exception e)
-                {
-                    lock (HandlerErrors)
-                    {
-                        HandlerErrors.Add(e);
-                    }
-                }
-            }
-
-            return presses.Length > 0;
+            return ((Notifier<T>)notification).Raise(value, HandlerErrors);
         }
 
         #endregion
@@ -333,12 +267,7 @@ namespace Resto.Front.Api.Host
 
         public void TryEditCurrentOrder(Action<(IOrder Order, IOperationService OperationService, IViewManager ViewManager)> action)
         {
-            if (CurrentOrder == null)
-            {
-                throw new NotSupportedException("No order is open in the order editor.");
-            }
-
-            action((Find(CurrentOrder.Id), this, ViewManager));
+            throw new NotSupportedException("No order is open in the order editor: this host has no screens.");
         }
 
         public IReadOnlyList<IPaymentType> GetPaymentTypes()
@@ -385,54 +314,27 @@ namespace Resto.Front.Api.Host
             }
         }
 
+        /// <summary>No screens here: messages and buttons are not shown.</summary>
         public void AddErrorMessage(string message, string sender, TimeSpan? timeout)
         {
-            AddMessage("Error", message);
         }
 
         public void AddNotificationMessage(string message, string sender, TimeSpan? timeout)
         {
-            AddMessage("Notification", message);
         }
 
         public void AddWarningMessage(string message, string sender, TimeSpan? timeout)
         {
-            AddMessage("Warning", message);
-        }
-
-        private void AddMessage(string level, string text)
-        {
-            lock (Messages)
-            {
-                Messages.Add((level, text));
-            }
         }
 
         public IDisposable AddButtonToOrderEditScreen(string caption, Action<(IOrder Order, IOperationService OperationService, IViewManager ViewManager)> callback)
         {
-            return AddButton(caption, () => callback((Find(CurrentOrder?.Id ?? Guid.Empty), this, ViewManager)));
+            return Disposable.Empty;
         }
 
         public IDisposable AddButtonToPluginsMenu(string caption, Action<(IViewManager ViewManager, IReceiptPrinter ReceiptPrinter)> callback)
         {
-            return AddButton(caption, () => callback((ViewManager, null)));
-        }
-
-        private IDisposable AddButton(string caption, Action press)
-        {
-            var button = (caption, press);
-            lock (_buttons)
-            {
-                _buttons.Add(button);
-            }
-
-            return Disposable.Create(() =>
-            {
-                lock (_buttons)
-                {
-                    _buttons.Remove(button);
-                }
-            });
+            return Disposable.Empty;
         }
 
         public ITerminal GetHostTerminal()
@@ -459,16 +361,19 @@ namespace Resto.Front.Api.Host
 
         #region INotificationService, IPluginIntegrationService, IServiceProvider
 
-        public IObservable<EntityChangedEventArgs<IOrder>> OrderChanged => _orderChanged;
-        public IObservable<EntityChangedEventArgs<IDeliveryOrder>> DeliveryOrderChanged => _deliveryOrderChanged;
-        public IObservable<(IOrder Order, Guid UserId, IUser User)> OrderStorned => _orderStorned;
-        public IObservable<(IOrder Order, IUser User, IViewManager ViewManager)> BeforeDeleteOrder => _beforeDeleteOrder;
-        public IObservable<(IOrder Order, IPointOfSale PosConfig, IOperationService OperationService, IViewManager ViewManager, INavigatingToPaymentScreenOperationContext Payload)> NavigatingToPaymentScreen => _navigatingToPaymentScreen;
-        public IObservable<IScreen> ScreenChanged => _screenChanged;
-        public IObservable<(IReceiptPrinter Printer, IViewManager ViewManager)> CafeSessionOpening => _cafeSessionOpening;
-        public IObservable<(IReceiptPrinter Printer, IViewManager ViewManager)> CafeSessionClosing => _cafeSessionClosing;
-        public IObservable<(CultureInfo OldValue, CultureInfo NewValue)> CurrentCultureChanged => _cultureChanged;
-        public INotificationWithResult<(string Barcode, IOrder Order, IOperationService OperationService, IViewManager ViewManager), bool> OrderEditBarcodeScanned => _barcodeScanned;
+        public IObservable<EntityChangedEventArgs<IOrder>> OrderChanged { get; } = new Notifier<EntityChangedEventArgs<IOrder>>();
+        public IObservable<EntityChangedEventArgs<IDeliveryOrder>> DeliveryOrderChanged { get; } = new Notifier<EntityChangedEventArgs<IDeliveryOrder>>();
+        public IObservable<(IOrder Order, Guid UserId, IUser User)> OrderStorned { get; } = new Notifier<(IOrder, Guid, IUser)>();
+        public IObservable<(IOrder Order, IUser User, IViewManager ViewManager)> BeforeDeleteOrder { get; } = new Notifier<(IOrder, IUser, IViewManager)>();
+        public IObservable<(IOrder Order, IPointOfSale PosConfig, IOperationService OperationService, IViewManager ViewManager, INavigatingToPaymentScreenOperationContext Payload)> NavigatingToPaymentScreen { get; }
+            = new Notifier<(IOrder, IPointOfSale, IOperationService, IViewManager, INavigatingToPaymentScreenOperationContext)>();
+        public IObservable<(IReceiptPrinter Printer, IViewManager ViewManager)> CafeSessionOpening { get; } = new Notifier<(IReceiptPrinter, IViewManager)>();
+        public IObservable<(IReceiptPrinter Printer, IViewManager ViewManager)> CafeSessionClosing { get; } = new Notifier<(IReceiptPrinter, IViewManager)>();
+        /// <summary>Not raised here: their handlers need screens (WPF).</summary>
+        public IObservable<IScreen> ScreenChanged { get; } = new Notifier<IScreen>();
+        public IObservable<(CultureInfo OldValue, CultureInfo NewValue)> CurrentCultureChanged { get; } = new Notifier<(CultureInfo, CultureInfo)>();
+        public INotificationWithResult<(string Barcode, IOrder Order, IOperationService OperationService, IViewManager ViewManager), bool> OrderEditBarcodeScanned { get; }
+            = new Notifier<(string, IOrder, IOperationService, IViewManager)>();
 
         public string GetConfigsDirectoryPath()
         {
@@ -486,15 +391,6 @@ namespace Resto.Front.Api.Host
         {
             public Guid Id { get; set; }
             public CultureInfo UICulture { get; set; }
-        }
-
-        private sealed class Screen : IScreen
-        {
-        }
-
-        private sealed class OrderEditScreen : IOrderEditScreen
-        {
-            public IOrder Order { get; set; }
         }
     }
 }

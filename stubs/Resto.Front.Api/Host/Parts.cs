@@ -1,4 +1,5 @@
-// Stand-in for the iikoFront API (Resto.Front.Api): parts of the in-memory host (notifications, edit session, view manager).
+// Stand-in for iikoFront itself, the host program that loads the plug-in (not its API): parts of the in-memory host
+// (notifications, edit session, view manager).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,12 +17,6 @@ namespace Resto.Front.Api.Host
     internal sealed class Notifier<T> : IObservable<T>, INotificationWithResult<T, bool>
     {
         private readonly List<Func<T, bool>> _handlers = new List<Func<T, bool>>();
-        private readonly List<Exception> _errors;
-
-        public Notifier(List<Exception> errors)
-        {
-            _errors = errors;
-        }
 
         public IDisposable Subscribe(IObserver<T> observer)
         {
@@ -48,8 +43,11 @@ namespace Resto.Front.Api.Host
             });
         }
 
-        /// <summary>True when a handler took the value (returned true) or cancelled the operation (threw OperationCanceledException).</summary>
-        public bool Raise(T value)
+        /// <summary>
+        /// True when a handler took the value (returned true) or cancelled the operation (threw OperationCanceledException);
+        /// what handlers throw goes to <paramref name="errors"/>.
+        /// </summary>
+        public bool Raise(T value, List<Exception> errors)
         {
             Func<T, bool>[] handlers;
             lock (_handlers)
@@ -68,9 +66,9 @@ namespace Resto.Front.Api.Host
                 }
                 catch (Exception e)
                 {
-                    lock (_errors)
+                    lock (errors)
                     {
-                        _errors.Add(e);
+                        errors.Add(e);
                     }
 
                     if (e is OperationCanceledException)
@@ -149,22 +147,19 @@ namespace Resto.Front.Api.Host
     {
     }
 
-    /// <summary>Answers popups and keyboards with what the caller set up; records the popups shown.</summary>
+    /// <summary>Answers popups and keyboards with what the caller set up.</summary>
     public sealed class ViewManager : IViewManager
     {
         public bool YesNoAnswer { get; set; }
         /// <summary>Text the keyboard returns; null: the user cancelled it.</summary>
         public string KeyboardAnswer { get; set; }
-        public List<string> Popups { get; } = new List<string>();
 
         public void ShowErrorPopup(string message)
         {
-            Popups.Add(message);
         }
 
         public bool ShowYesNoPopup(string title, string message)
         {
-            Popups.Add(title + ": " + message);
             return YesNoAnswer;
         }
 
