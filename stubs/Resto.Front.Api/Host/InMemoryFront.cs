@@ -49,7 +49,7 @@ namespace Resto.Front.Api.Host
         public Guid TerminalsGroupId { get; set; } = Guid.NewGuid();
         public CultureInfo UICulture { get; set; } = new CultureInfo("ru-RU");
         public ViewManager ViewManager { get; } = new ViewManager();
-        /// <summary>What event and button handlers threw (iikoFront catches it).</summary>
+        /// <summary>What event handlers threw (iikoFront catches it).</summary>
         public List<Exception> HandlerErrors { get; } = new List<Exception>();
 
         #region Builders
