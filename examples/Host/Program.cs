@@ -33,7 +33,8 @@ internal static class Program
         var cappuccino = new Product { Name = "Cappuccino", Price = 180m };
         var syrup = new Product { Name = "Vanilla syrup", Price = 40m };
         var croissant = new Product { Name = "Croissant", Price = 120m };
-        front.Products.AddRange(new[] { cappuccino, syrup, croissant });
+        var cookie = new Product { Name = "Cookie", Price = 0m };
+        front.Products.AddRange(new[] { cappuccino, syrup, croissant, cookie });
 
         // The services: this terminal's point of sale and location, a guest with points, a promocode, an MTS Premium client
         // and a delivery's calc id; the terminal's SailPlay and MTS config files point at them.
@@ -53,14 +54,16 @@ internal static class Program
         var plugin = new SailPlayFrontPlugin();
         front.OpenCafeSession();
 
-        // An order: the cashier's screens put the guest, the promocode, the points and the MTS pass on it.
+        // An order: the cashier's screens put the guest, the promocode, the points, the MTS pass and the MTS Cashback gift on it.
         var order = front.CreateOrder();
         front.AddProductItem(order, cappuccino, 1, syrup);
         front.AddProductItem(order, croissant, 2);
+        front.AddProductItem(order, cookie, 1);
         order.SetCheckinData(new CheckinData { UserPhone = phone })
             .SetPromocodeData("COFFEE10")
             .SetSailPlayPointsCount(30)
-            .SetPremiumClientId(premiumClient);
+            .SetPremiumClientId(premiumClient)
+            .SetCashbackGiftId(cookie.Id);
         Console.WriteLine($"Order #{order.Number}: sum {order.ResultSum}");
 
         front.TryNavigateToPaymentScreen(order);

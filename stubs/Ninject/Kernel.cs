@@ -9,7 +9,7 @@ using System.Linq;
 namespace Ninject
 {
     /// <summary>DI-контекст: получает сервисы по их привязкам.</summary>
-    public interface IKernel
+    public interface IKernel : IDisposable
     {
         Binding<T> Bind<T>();
 
@@ -30,6 +30,9 @@ namespace Ninject
         /// <summary>Таблица привязок: сервис и способ его получить.</summary>
         internal Dictionary<Type, Func<object>> Bindings { get; } = new Dictionary<Type, Func<object>>();
 
+        /// <summary>Одиночки ядра: освобождаются вместе с ним.</summary>
+        internal List<Lazy<object>> Singletons { get; } = new List<Lazy<object>>();
+
         IKernel IContext.Kernel => this;
 
         public Binding<T> Bind<T>() => new Binding<T>(this);
@@ -37,6 +40,15 @@ namespace Ninject
         public T Get<T>() => (T)Get(typeof(T));
 
         private object Get(Type service) => Bindings[service]();
+
+        /// <summary>Освобождает созданные одиночки.</summary>
+        public void Dispose()
+        {
+            foreach (var singleton in Singletons.Where(item => item.IsValueCreated))
+            {
+                (singleton.Value as IDisposable)?.Dispose();
+            }
+        }
 
         /// <summary>Создает реализацию через ее конструктор, получая его параметры из ядра.</summary>
         internal object Create(Type type)
@@ -71,6 +83,7 @@ namespace Ninject
         public void InSingletonScope()
         {
             var instance = new Lazy<object>(_kernel.Bindings[typeof(T)]);
+            _kernel.Singletons.Add(instance);
             _kernel.Bindings[typeof(T)] = () => instance.Value;
         }
     }

@@ -38,12 +38,14 @@ namespace Plugin.SailPlay.Tests
         public void ClosedOrder_BecomesPurchase_ThenMtsHistoryAndCashbackNotification()
         {
             var premiumClient = Guid.NewGuid();
+            var gift = Guid.NewGuid();
             MtsPremiumStore.ClientStatuses[premiumClient] = PremiumStatus.Success;
             var order = CreateOrder();
             order.SetCheckinData(new CheckinData { UserPhone = Phone })
                 .SetPromocodeData("COFFEE10")
                 .SetSailPlayPointsCount(30)
-                .SetPremiumClientId(premiumClient);
+                .SetPremiumClientId(premiumClient)
+                .SetCashbackGiftId(gift);
 
             Front.TryNavigateToPaymentScreen(order);
             Front.CloseOrder(order);
@@ -54,7 +56,7 @@ namespace Plugin.SailPlay.Tests
             Assert.Equal(30, purchase.PointsSpent);
             Assert.Equal(2, purchase.Cart.Count);
             Assert.Equal(70, SailPlayStore.Users[0].Points);
-            Assert.NotNull(WaitFor(() => MtsCashbackStore.Notifications.FirstOrDefault()));
+            Assert.Equal($"{gift}&COFFEE10@", WaitFor(() => MtsCashbackStore.Notifications.FirstOrDefault())?.Promocode);
             Assert.Equal(order.Id, Assert.Single(MtsPremiumStore.History).OrderId);
         }
 

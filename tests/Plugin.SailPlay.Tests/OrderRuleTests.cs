@@ -41,6 +41,10 @@ namespace Plugin.SailPlay.Tests
             Assert.Equal(2, cart.Values.Count(item => !item.IsModifer && item.ParentPositionNum == Math.Abs(compound.Id.ToInt32())));
             Assert.True(cart.Values.Single(item => item.Sku == gift.Id.ToString()).MtsCashback);
             Assert.False(cart[coffee.Id.ToInt32()].MtsCashback);
+
+            var unsplit = Front.CreateOrder();
+            Front.AddCompoundItem(unsplit, 1, Coffee, new Product[0], null, new Product[0]);
+            Assert.False(unsplit.SetCashbackGiftId(gift.Id).CashbackGiftAdded());
         }
 
         [Fact]
@@ -90,7 +94,7 @@ namespace Plugin.SailPlay.Tests
             var premiumClient = Guid.NewGuid();
             MtsPremiumStore.ClientStatuses[premiumClient] = PremiumStatus.Success;
             var order = CreateOrder();
-            order.SetPremiumClientId(premiumClient);
+            order.SetPremiumClientId(premiumClient).SetCashbackGiftId(Guid.NewGuid());
             Front.TryNavigateToPaymentScreen(order);
 
             Front.CloseOrder(order);
@@ -107,9 +111,10 @@ namespace Plugin.SailPlay.Tests
         public void MtsHistoryNeedsAPremiumClient_AndMtsGetsNothingWithoutTheSailPlayDiscount()
         {
             var discounted = CreateOrder();
+            discounted.SetCashbackGiftId(Guid.NewGuid());
             Front.TryNavigateToPaymentScreen(discounted);
             var undiscounted = CreateOrder();
-            undiscounted.SetPremiumClientId(Guid.NewGuid());
+            undiscounted.SetPremiumClientId(Guid.NewGuid()).SetCashbackGiftId(Guid.NewGuid());
 
             Front.CloseOrder(discounted);
             Front.CloseOrder(undiscounted);

@@ -260,7 +260,10 @@ namespace Plugin.SailPlay.App.Wpf.Models
                     order.SetCheckinData(App.Models.CheckinData.Parse(userInfoResponse.Data), _operationService);
                 }
                 else
+                {
                     PluginContext.Operations.AddErrorMessage(CultureHelper.GetCultureString(@"string_you_must_enter_phone_or_card_number"));
+                    return;
+                }
                 SetLoadingMessage(CultureHelper.GetCultureString(@"string_opening_information_about_guest"));
                 PluginContext.ViewSession.ShowView(() => OrderGuestInfoView.Generator(_orderId, ViewManager, _onError, _operationService));
             });

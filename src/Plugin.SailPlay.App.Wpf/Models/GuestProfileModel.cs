@@ -159,7 +159,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
             _operationService = operationService;
             _viewManager = viewManager;
 
-            if (_viewManager == null)
+            if (_viewManager == null && orderId != null)
                 PluginContext.ViewSession.ShowView(() => ActionSelectorView.Generator((Guid)orderId, viewManager, onError, _operationService));
 
             _phone = phone;

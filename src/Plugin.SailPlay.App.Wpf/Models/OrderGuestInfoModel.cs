@@ -363,7 +363,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
 
             // Баллы, которые нельзя списать (другой гость, списание выключено), убираются из заказа
             var points = order.GetSailPlayPointsCount();
-            if (points != 0 && (!IsBonusWriteOffEnabled || points > PointsBalance))
+            if (points != 0 && (!IsBonusWriteOffEnabled || (userInfo?.Status == BaseSailPlayResponceContent.SuccessStatus && points > PointsBalance)))
             {
                 points = 0;
                 order.SetSailPlayPointsCount(points, _operationService);

@@ -73,7 +73,7 @@ namespace Plugin.SailPlay.App.Handlers
                     throw new OperationCanceledException();
                 }
 
-                if ((result.Data.Status != ResponceStatus.Success && !result.Data.Message.Contains("Purchase not found")))
+                if ((result.Data.Status != ResponceStatus.Success && result.Data.Message?.Contains("Purchase not found") != true))
                 {
                     throw new OperationCanceledException();
                 }

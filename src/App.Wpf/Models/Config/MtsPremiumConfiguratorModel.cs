@@ -119,6 +119,7 @@ namespace Plugin.SailPlay.App.Wpf.Models.Config
                 catch (Exception e)
                 {
                     Log.Error(e, e.Message);
+                    PluginContext.Operations.AddErrorMessage(e.Message);
                 }
             });
         }

@@ -31,6 +31,7 @@ namespace Plugin.SailPlay.App.DependencyInjection.Controllers
 		/// </summary>
 		public void ResetModule()
 		{
+			Kernel?.Dispose();
 			Kernel = new StandardKernel(Module);
 		}
 
@@ -40,6 +41,7 @@ namespace Plugin.SailPlay.App.DependencyInjection.Controllers
 		/// <param name="ninjectModule">Экземпляр модуля <see cref="NinjectModule"/></param>
 		public void SetModule(NinjectModule ninjectModule)
 		{
+			Kernel?.Dispose();
 			Kernel = new StandardKernel(ninjectModule);
 		}
 
@@ -60,6 +62,7 @@ namespace Plugin.SailPlay.App.DependencyInjection.Controllers
 		{
 			if (disposing)
 			{
+				Kernel?.Dispose();
 				Module?.Dispose();
 			}
 		}

@@ -59,11 +59,11 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
 
                 if (calc != null && calc.Status == ResponceStatus.Success)
                 {
-                    order.SetMarketingActionCalcData(calc, operationService);
+                    order = order.SetMarketingActionCalcData(calc, operationService);
                 }
                 else
                 {
-                    order.SetMarketingActionCalcData(null, operationService);
+                    order = order.SetMarketingActionCalcData(null, operationService);
                 }
 
 

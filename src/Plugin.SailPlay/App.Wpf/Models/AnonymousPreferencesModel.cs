@@ -387,6 +387,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 catch (Exception e)
                 {
                     Serilog.Log.Error(e, e.Message);
+                    PluginContext.Operations.AddErrorMessage(e.Message);
                 }
             });
         }

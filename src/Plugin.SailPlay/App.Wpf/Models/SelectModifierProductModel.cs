@@ -136,9 +136,9 @@ namespace Plugin.SailPlay.App.Wpf.Models
                     var product = _operationService.GetProductById(m.Id);
                     var group = _operationService.GetProductGroupById(m.ModifierGroup);
                     _editSession.AddOrderModifierItem(m.Count, product, group, _order, _product);
-
-                    window.Close();
                 }
+
+                window.Close();
             }
         }
 

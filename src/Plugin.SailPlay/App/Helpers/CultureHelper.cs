@@ -69,7 +69,7 @@ namespace Plugin.SailPlay.App.Helpers
         /// </summary>
         /// <returns>Путь к языку.</returns>
         public static string GetCultureUriPath()
-            => GetCultureResourceDictionary().Source.LocalPath;
+            => GetCultureResourceDictionary().Source.OriginalString;
 
         /// <summary>
         /// Получить строку по ключу из выбранной по умолчанию культуры в интерфейсе.

@@ -1,4 +1,5 @@
 using Resto.Front.Api.UI;
+using Serilog;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -32,9 +33,10 @@ namespace Plugin.SailPlay.App.Helpers
                 window.Dispatcher.Invoke(() => window.WindowState = WindowState.Minimized);
                 return viewManager.ShowKeyboard(title, initialText, false, maxLength, false) ?? initialText;
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                return string.Empty;
+                Log.Error(e, e.Message);
+                return initialText;
             }
             finally
             {

@@ -47,7 +47,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.Mts
 							return true;
 						}
 
-						if (compoundItem.SecondaryComponent.Product.Id == product.Value)
+						if (compoundItem.SecondaryComponent?.Product.Id == product.Value)
 						{
 							return true;
 						}

@@ -68,6 +68,10 @@ namespace Plugin.SailPlay.App.Extensions.Order.Mts
 				{
 					var promocode = order.GetPromocodeData();
 					var cashbackGiftId = order.GetCashbackGiftId();
+					if (cashbackGiftId == null)
+					{
+						return order;
+					}
 
 					var data = new CertificateNotification
 					{
