@@ -1,7 +1,6 @@
-using Plugin.SailPlay.App;
 using Resto.Front.Api.Data.Orders;
 
-namespace SailPlayPlugin.App.Extensions
+namespace Plugin.SailPlay.App.Extensions
 {
     /// <summary>
     /// Методы расширения для доставки.

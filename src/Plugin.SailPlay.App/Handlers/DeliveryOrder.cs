@@ -1,4 +1,4 @@
-using SailPlayPlugin.App.Extensions;
+using Plugin.SailPlay.App.Extensions;
 using Plugin.SailPlay.App.Extensions.Order.SailPlay;
 using Plugin.SailPlay.App.Helpers;
 using Resto.Front.Api.Data.Common;
