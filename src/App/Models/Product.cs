@@ -20,11 +20,11 @@ namespace Plugin.SailPlay.App.Models
         {
             try
             {
-                var tryGetProductById = PluginContext.Operations.TryGetProductById(productId);
-                if (tryGetProductById != null)
+                var product = PluginContext.Operations.TryGetProductById(productId);
+                if (product != null)
                 {
                     var prefix = string.Empty;
-                    var isStopProduct = PluginContext.Operations.IsProductSellingRestricted(tryGetProductById);
+                    var isStopProduct = PluginContext.Operations.IsProductSellingRestricted(product);
                     if (isStopProduct)
                     {
                         prefix = CultureHelper.GetCultureString("string_stop_list");
@@ -32,11 +32,11 @@ namespace Plugin.SailPlay.App.Models
 
                     return new Product
                     {
-                        Id = tryGetProductById.Id,
-                        Name = tryGetProductById.Name,
-                        Price = tryGetProductById.Price,
+                        Id = product.Id,
+                        Name = product.Name,
+                        Price = product.Price,
                         Prefix = prefix,
-                        Size = tryGetProductById.Scale?.DefaultSize?.Name
+                        Size = product.Scale?.DefaultSize?.Name
                     };
                 }
             }

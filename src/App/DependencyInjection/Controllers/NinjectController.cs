@@ -19,10 +19,10 @@ namespace Plugin.SailPlay.App.DependencyInjection.Controllers
 		/// <summary>
 		/// Инициализирует новый экземпляр <see cref="NinjectController"/>
 		/// </summary>
-		/// <param name="modul">Модуль в составе которого будут получены сервисы</param>
-		public NinjectController(NinjectModule modul)
+		/// <param name="module">Модуль в составе которого будут получены сервисы</param>
+		public NinjectController(NinjectModule module)
 		{
-			Module = modul;
+			Module = module;
 			ResetModule();
 		}
 

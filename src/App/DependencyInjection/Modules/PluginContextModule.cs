@@ -44,7 +44,7 @@ namespace Plugin.SailPlay.App.DependencyInjection.Modules
 				.InSingletonScope();
 
 			IikoLoad();
-			CofigLoad();
+			ConfigLoad();
 			SailPlayClientsLoad();
 			MtsClientsLoad();
 			MtsCashbackClientsLoad();
@@ -84,7 +84,7 @@ namespace Plugin.SailPlay.App.DependencyInjection.Modules
 			});
 		}
 
-		private void CofigLoad()
+		private void ConfigLoad()
 		{
 			Kernel.Bind<IPluginConfig>()
 				.ToMethod(context =>

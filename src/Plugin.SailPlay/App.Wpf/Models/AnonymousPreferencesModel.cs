@@ -187,7 +187,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 {
                     CheckOrderMtsPremium(order);
                     CheckOrderPromocode(order);
-                    CheckOrderMtsCacheback(order);
+                    CheckOrderMtsCashback(order);
                 }
                 catch (Exception e)
                 {
@@ -306,7 +306,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                     {
                         if (BarcodeScannedHelper.OnCashbackBarcodeScanned(barcode, order, _operationService, _viewManager))
                         {
-                            CheckOrderMtsCacheback(order);
+                            CheckOrderMtsCashback(order);
                         }
                         else
                         {
@@ -382,7 +382,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                     order = order.AddSailPlayPreferenceProduct(productId.Value, _operationService);
 
                     CheckOrderMtsPremium(order);
-                    CheckOrderMtsCacheback(order);
+                    CheckOrderMtsCashback(order);
                 }
                 catch (Exception e)
                 {
@@ -444,7 +444,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
             }
         }
 
-        private void CheckOrderMtsCacheback(IOrder order)
+        private void CheckOrderMtsCashback(IOrder order)
         {
             CashbackGiftProductId = null;
 

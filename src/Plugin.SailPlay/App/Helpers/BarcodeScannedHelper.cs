@@ -109,8 +109,8 @@ namespace Plugin.SailPlay.App.Helpers
                 return false;
             }
             
-            var client = BonusLinkHelper.GetGuidFromLink(link);
-            var premiumStatusResponse = PluginContext.PremiumClient.GetPremiumStatus(PluginContext.MtsConfig.LocationId, order.Id, client);
+            var clientId = BonusLinkHelper.GetGuidFromLink(link);
+            var premiumStatusResponse = PluginContext.PremiumClient.GetPremiumStatus(PluginContext.MtsConfig.LocationId, order.Id, clientId);
             if (premiumStatusResponse.IsSuccessful)
             {
                 var premiumStatus = premiumStatusResponse.Data?.Status ?? PremiumStatus.None;
@@ -118,7 +118,7 @@ namespace Plugin.SailPlay.App.Helpers
 
                 if (premiumStatus == PremiumStatus.Success)
                 {
-                    order.SetPremiumClientId(client, os);
+                    order.SetPremiumClientId(clientId, os);
                     order.SetPromocodeData(null, os);
 
                     if (PluginContext.ViewSession.CurrentView == null)

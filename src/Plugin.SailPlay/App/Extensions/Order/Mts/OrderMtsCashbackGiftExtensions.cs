@@ -25,9 +25,9 @@ namespace Plugin.SailPlay.App.Extensions.Order.Mts
 			return order.CheckProductAdded(cashbackGiftId);
 		}
 
-		public static bool CheckProductAdded(this IOrder order, Guid? product)
+		public static bool CheckProductAdded(this IOrder order, Guid? productId)
 		{
-			if (product == null)
+			if (productId == null)
 			{
 				return false;
 			}
@@ -37,17 +37,17 @@ namespace Plugin.SailPlay.App.Extensions.Order.Mts
 				{
 					if (item is IOrderProductItem productItem)
 					{
-						return productItem.Product.Id == product.Value;
+						return productItem.Product.Id == productId.Value;
 					}
 
 					if (item is IOrderCompoundItem compoundItem)
 					{
-						if (compoundItem.PrimaryComponent.Product.Id == product.Value)
+						if (compoundItem.PrimaryComponent.Product.Id == productId.Value)
 						{
 							return true;
 						}
 
-						if (compoundItem.SecondaryComponent?.Product.Id == product.Value)
+						if (compoundItem.SecondaryComponent?.Product.Id == productId.Value)
 						{
 							return true;
 						}
@@ -60,7 +60,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.Mts
 						return false;
 					}
 
-					return serviceItem.Service.Id == product.Value;
+					return serviceItem.Service.Id == productId.Value;
 				});
 		}
 	}

@@ -82,8 +82,8 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
 			{
 				var attrs = order.GetOrderAttributes();
 
-				var bonuses = order.GetCheckinData();
-				var responce = bonuses != null
+				var checkinData = order.GetCheckinData();
+				var responce = checkinData != null
 					? PluginContext.PurchaseClient.CreatePurchase(
 						new System.Collections.Generic.Dictionary<CreatePurchaseParam, object>
 						{
@@ -94,7 +94,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
 						{ CreatePurchaseParam.is_used_points, 1 },
 						{ CreatePurchaseParam.attributes, attrs }
 						},
-						new System.Collections.Generic.KeyValuePair<UserIdParam, object>(UserIdParam.user_phone, bonuses.UserPhone))
+						new System.Collections.Generic.KeyValuePair<UserIdParam, object>(UserIdParam.user_phone, checkinData.UserPhone))
 					: PluginContext.PurchaseClient.CreatePurchase(
 						new System.Collections.Generic.Dictionary<CreatePurchaseParam, object>
 						{
