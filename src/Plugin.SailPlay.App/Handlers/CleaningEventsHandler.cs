@@ -1,4 +1,6 @@
 using Plugin.SailPlay.App.Workers;
+using Resto.Front.Api;
+using Resto.Front.Api.UI;
 using Serilog;
 using System;
 using System.Reactive.Disposables;
@@ -43,7 +45,7 @@ namespace Plugin.SailPlay.App.Handlers
 
         #region EnableCleaningNotifications
 
-        private void EnableCleaningNotifications((global::Resto.Front.Api.IReceiptPrinter, global::Resto.Front.Api.UI.IViewManager) obj)
+        private void EnableCleaningNotifications((IReceiptPrinter, IViewManager) obj)
         {
             try
             {
@@ -71,7 +73,7 @@ namespace Plugin.SailPlay.App.Handlers
         #endregion
         #region DisableCleaningNotifications
 
-        private void DisableCleaningNotifications((global::Resto.Front.Api.IReceiptPrinter, global::Resto.Front.Api.UI.IViewManager) obj)
+        private void DisableCleaningNotifications((IReceiptPrinter, IViewManager) obj)
         {
             try
             {

@@ -3,6 +3,7 @@ using Plugin.SailPlay.App.Extensions.Order.SailPlay;
 using Plugin.SailPlay.App.Helpers;
 using Resto.Front.Api.Data.Common;
 using Resto.Front.Api.Data.Orders;
+using Resto.Front.Api.Data.Security;
 using Resto.Front.Api.UI;
 using RestSharp;
 using Serilog;
@@ -45,7 +46,7 @@ namespace Plugin.SailPlay.App.Handlers
             _subscription = disposable;
         }
 
-        private void OnBeforeDeleteOrder((IOrder, global::Resto.Front.Api.Data.Security.IUser, IViewManager viewManager) arg)
+        private void OnBeforeDeleteOrder((IOrder, IUser, IViewManager viewManager) arg)
         {
             try
             {

@@ -1,6 +1,7 @@
 using Plugin.SailPlay.App.Helpers;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
+using Resto.Front.Api.UI;
 using Serilog;
 using System;
 using System.Reactive.Disposables;
@@ -30,7 +31,7 @@ namespace Plugin.SailPlay.App.Handlers
             GC.SuppressFinalize(this);
         }
 
-        private bool OnOrderEditBarcodeScanned((string Barcode, IOrder Order, IOperationService OperationService, global::Resto.Front.Api.UI.IViewManager ViewManager) arg)
+        private bool OnOrderEditBarcodeScanned((string Barcode, IOrder Order, IOperationService OperationService, IViewManager ViewManager) arg)
         {
             try
             {

@@ -3,7 +3,10 @@ using Plugin.SailPlay.App.Extensions.Order.SailPlay;
 using Plugin.SailPlay.App.Wpf.Views;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
+using Resto.Front.Api.Data.Organization;
 using Resto.Front.Api.Data.Screens;
+using Resto.Front.Api.OperationContexts;
+using Resto.Front.Api.UI;
 using Serilog;
 using System;
 using System.Reactive.Disposables;
@@ -36,7 +39,7 @@ namespace Plugin.SailPlay.App.Handlers
             _disposable?.Dispose();
         }
 
-        private void OnNavigatingToPaymentScreen((IOrder Order, global::Resto.Front.Api.Data.Organization.IPointOfSale PosConfig, IOperationService OperationService, global::Resto.Front.Api.UI.IViewManager ViewManager, global::Resto.Front.Api.OperationContexts.INavigatingToPaymentScreenOperationContext Payload) arg)
+        private void OnNavigatingToPaymentScreen((IOrder Order, IPointOfSale PosConfig, IOperationService OperationService, IViewManager ViewManager, INavigatingToPaymentScreenOperationContext Payload) arg)
         {
             try
             {
@@ -57,7 +60,7 @@ namespace Plugin.SailPlay.App.Handlers
             }
         }
 
-        private void OnNavigatingToPaymentScreen(IOrder order, IOperationService operationService, global::Resto.Front.Api.UI.IViewManager viewManager)
+        private void OnNavigatingToPaymentScreen(IOrder order, IOperationService operationService, IViewManager viewManager)
         {
             try
             {
@@ -184,7 +187,7 @@ namespace Plugin.SailPlay.App.Handlers
             });
         }
 
-        private void ClearOrder((IOrder Order, IOperationService OperationService, global::Resto.Front.Api.UI.IViewManager ViewManager) arg)
+        private void ClearOrder((IOrder Order, IOperationService OperationService, IViewManager ViewManager) arg)
         {
             var session = arg.OperationService.CreateEditSession();
 

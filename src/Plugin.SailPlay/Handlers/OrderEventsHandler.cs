@@ -6,6 +6,7 @@ using Resto.Front.Api.Data.Security;
 using Serilog;
 using System;
 using System.Reactive;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 
@@ -16,7 +17,7 @@ namespace Plugin.SailPlay.App.Handlers
     /// </summary>
     public sealed class OrderEventsHandler : IDisposable
     {
-        private System.Reactive.Disposables.CompositeDisposable _disposable;
+        private CompositeDisposable _disposable;
 
         public OrderEventsHandler()
         {
@@ -30,7 +31,7 @@ namespace Plugin.SailPlay.App.Handlers
 
         private void SetUp()
         {
-            _disposable = new System.Reactive.Disposables.CompositeDisposable
+            _disposable = new CompositeDisposable
             {
                 // Инициализация при переключении заказа
                 PluginContext.Notifications.OrderChanged

@@ -4,6 +4,7 @@ using Plugin.SailPlay.App.Wpf.Views.Config;
 using Plugin.SailPlay.App.Wpf.Views;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
+using Resto.Front.Api.UI;
 using Serilog;
 using System;
 using System.Globalization;
@@ -16,7 +17,7 @@ namespace Plugin.SailPlay.App.Handlers
     /// </summary>
     public sealed class PluginButtonsEventsHandler : IDisposable
     {
-        private System.Reactive.Disposables.CompositeDisposable _disposable;
+        private CompositeDisposable _disposable;
 
         public PluginButtonsEventsHandler()
         {
@@ -89,7 +90,7 @@ namespace Plugin.SailPlay.App.Handlers
             }
         }
 
-        private void OpenPluginConfigurator((global::Resto.Front.Api.UI.IViewManager ViewManager, IReceiptPrinter ReceiptPrinter) arg)
+        private void OpenPluginConfigurator((IViewManager ViewManager, IReceiptPrinter ReceiptPrinter) arg)
         {
             try
             {
@@ -105,7 +106,7 @@ namespace Plugin.SailPlay.App.Handlers
             }
         }
 
-        private void OpenSailPlayConfigurator((global::Resto.Front.Api.UI.IViewManager ViewManager, IReceiptPrinter ReceiptPrinter) arg)
+        private void OpenSailPlayConfigurator((IViewManager ViewManager, IReceiptPrinter ReceiptPrinter) arg)
         {
             try
             {
@@ -121,7 +122,7 @@ namespace Plugin.SailPlay.App.Handlers
             }
         }
 
-        private void OpenMtsCashbackConfigurator((global::Resto.Front.Api.UI.IViewManager ViewManager, IReceiptPrinter ReceiptPrinter) arg)
+        private void OpenMtsCashbackConfigurator((IViewManager ViewManager, IReceiptPrinter ReceiptPrinter) arg)
         {
             try
             {
@@ -137,7 +138,7 @@ namespace Plugin.SailPlay.App.Handlers
             }
         }
 
-        private void OpenMtsPremiumConfigurator((global::Resto.Front.Api.UI.IViewManager ViewManager, IReceiptPrinter ReceiptPrinter) arg)
+        private void OpenMtsPremiumConfigurator((IViewManager ViewManager, IReceiptPrinter ReceiptPrinter) arg)
         {
             try
             {
@@ -153,7 +154,7 @@ namespace Plugin.SailPlay.App.Handlers
             }
         }
 
-        private void OnOrderScreenButton((IOrder Order, IOperationService OperationService, global::Resto.Front.Api.UI.IViewManager ViewManager) arg)
+        private void OnOrderScreenButton((IOrder Order, IOperationService OperationService, IViewManager ViewManager) arg)
         {
             try
             {
