@@ -160,8 +160,7 @@ namespace Plugin.SailPlay.App.Extensions.Order
         {
             var externalDataString = PluginContext.Operations.TryGetOrderExternalDataByKey(order, key) ?? "{}";
             var externalData = externalDataString.FromJson<OrderExternalData<T>>();
-            var result = externalData.Data;
-            return result;
+            return externalData.Data;
         }
     }
 }

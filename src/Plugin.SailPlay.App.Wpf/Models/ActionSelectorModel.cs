@@ -43,7 +43,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 var cashbackGiftId = order.GetCashbackGiftId();
                 if (cashbackGiftId != null)
                 {
-                    var cashbackGift = PluginContext.Operations.TryGetProductById(order.GetCashbackGiftId().Value);
+                    var cashbackGift = PluginContext.Operations.TryGetProductById(cashbackGiftId.Value);
                     if (cashbackGift == null)
                         return _orderPromocode = "???";
 

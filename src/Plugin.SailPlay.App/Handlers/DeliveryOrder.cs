@@ -96,11 +96,10 @@ namespace Plugin.SailPlay.App.Handlers
                 {
                     if (order is not null)
                     {
-                        var deliveryOrder = order;
-                        var calcId = PluginContext.DeliveryClient.GetDeliveryCalcId(deliveryOrder.DeliveryId);
+                        var calcId = PluginContext.DeliveryClient.GetDeliveryCalcId(order.DeliveryId);
                         if (calcId is not null)
                         {
-                            SendToSailPlay(deliveryOrder, calcId);
+                            SendToSailPlay(order, calcId);
                         }
                     }
                 }

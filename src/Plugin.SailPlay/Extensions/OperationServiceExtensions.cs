@@ -23,13 +23,13 @@ namespace Plugin.SailPlay.App.Extensions
                 throw new ArgumentNullException(nameof(operationService));
             }
 
-            var pt = operationService.GetPaymentTypes().FirstOrDefault(i => i.Name.Equals("SailPlay", StringComparison.OrdinalIgnoreCase));
-            if (pt is null)
+            var paymentType = operationService.GetPaymentTypes().FirstOrDefault(i => i.Name.Equals("SailPlay", StringComparison.OrdinalIgnoreCase));
+            if (paymentType is null)
             {
-                pt = operationService.GetPaymentTypes().SingleOrDefault(item => PluginContext.Operations.GetPaymentSystemKey(item) == "sailplaypay");
+                paymentType = operationService.GetPaymentTypes().SingleOrDefault(item => PluginContext.Operations.GetPaymentSystemKey(item) == Consts.SailPlaySystemKey);
             }
 
-            return pt;
+            return paymentType;
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace Plugin.SailPlay.App.Extensions
                 throw new ArgumentNullException(nameof(operationService));
             }
 
-            var paymentType = operationService.GetPaymentTypes().FirstOrDefault(item => PluginContext.Operations.GetPaymentSystemKey(item) == "sailplay discount");
+            var paymentType = operationService.GetPaymentTypes().FirstOrDefault(item => PluginContext.Operations.GetPaymentSystemKey(item) == Consts.SailPlayDiscountSystemKey);
             if (paymentType is null)
             {
                 paymentType = operationService.GetPaymentTypes().FirstOrDefault(i =>

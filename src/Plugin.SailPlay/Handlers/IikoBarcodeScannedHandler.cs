@@ -13,21 +13,19 @@ namespace Plugin.SailPlay.App.Handlers
     /// </summary>
     public sealed class IikoBarcodeScannedHandler : IDisposable
     {
-        private readonly IDisposable subscription;
+        private readonly IDisposable _subscription;
 
         internal IikoBarcodeScannedHandler()
         {
-            var subscription = new CompositeDisposable
+            _subscription = new CompositeDisposable
             {
                 PluginContext.Notifications.OrderEditBarcodeScanned.Subscribe(OnOrderEditBarcodeScanned)
             };
-
-            this.subscription = subscription;
         }
 
         public void Dispose()
         {
-            subscription.Dispose();
+            _subscription.Dispose();
             GC.SuppressFinalize(this);
         }
 

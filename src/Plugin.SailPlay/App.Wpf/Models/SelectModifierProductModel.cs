@@ -148,7 +148,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
             var searchModifier = ModifiersItems.FirstOrDefault(q => q.Id == id);
             if ((searchModifier?.Count) < searchModifier?.MaxCount && SelectedModifiers < MaxModifiers)
             {
-                searchModifier.Count = ++searchModifier.Count;
+                searchModifier.Count++;
                 SelectedModifiers = ModifiersItems.Sum(s => s.Count);
                 ModifiersItems = new ObservableCollection<SelectedModifierItem>(ModifiersItems);
             }

@@ -85,8 +85,7 @@ namespace Plugin.SailPlay.App.Helpers
         /// <param name="window">Окно интерфейса.</param>
         public static void SetLanguageDictionary(Window window)
         {
-            var windowResources = window.Resources;
-            SetLanguageDictionary(windowResources);
+            SetLanguageDictionary(window.Resources);
         }
 
         /// <summary>
@@ -95,8 +94,7 @@ namespace Plugin.SailPlay.App.Helpers
         /// <param name="userControl">Пользовательский элемент управления.</param>
         public static void SetLanguageDictionary(UserControl userControl)
         {
-            var resources = userControl.Resources;
-            SetLanguageDictionary(resources);
+            SetLanguageDictionary(userControl.Resources);
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace Plugin.SailPlay.App.Helpers
                 while (_secondsBeforeSending > 0 || e.Cancel)
                 {
                     _timerAction?.Invoke(_secondsBeforeSending);
-                    Thread.Sleep((int)TimeSpan.FromSeconds(1).TotalMilliseconds);
+                    Thread.Sleep(TimeSpan.FromSeconds(1));
                     _secondsBeforeSending -= 1;
                 }
             }

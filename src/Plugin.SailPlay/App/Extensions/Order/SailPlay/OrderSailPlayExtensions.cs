@@ -4,6 +4,7 @@ using Resto.Front.Api.Data.Orders;
 using RestSharp;
 using Serilog;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Plugin.SailPlay.App.Extensions.Order.Mts;
 
@@ -37,14 +38,14 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
 				var attrs = order.GetOrderAttributes();
 
 				var responce = PluginContext.PurchaseClient.CreatePurchase(
-				new System.Collections.Generic.Dictionary<CreatePurchaseParam, object>
+				new Dictionary<CreatePurchaseParam, object>
 				{
 					{ CreatePurchaseParam.order_id, order.GetSailPlayOrderNum() },
 					{ CreatePurchaseParam.is_used_points, 1 },
 					{ CreatePurchaseParam.calculation_id, calcId },
 					{ CreatePurchaseParam.attributes, attrs }
 				},
-				new System.Collections.Generic.KeyValuePair<UserIdParam, object>(UserIdParam.user_phone, phone));
+				new KeyValuePair<UserIdParam, object>(UserIdParam.user_phone, phone));
 
 				if (responce?.Data?.Status == ResponceStatus.ok)
 				{
@@ -85,7 +86,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
 				var checkinData = order.GetCheckinData();
 				var responce = checkinData != null
 					? PluginContext.PurchaseClient.CreatePurchase(
-						new System.Collections.Generic.Dictionary<CreatePurchaseParam, object>
+						new Dictionary<CreatePurchaseParam, object>
 						{
 						{ CreatePurchaseParam.order_id, order.GetSailPlayOrderNum() },
 						{ CreatePurchaseParam.promocodes, new [] { order.GetPromocodeData() ?? string.Empty } },
@@ -94,9 +95,9 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
 						{ CreatePurchaseParam.is_used_points, 1 },
 						{ CreatePurchaseParam.attributes, attrs }
 						},
-						new System.Collections.Generic.KeyValuePair<UserIdParam, object>(UserIdParam.user_phone, checkinData.UserPhone))
+						new KeyValuePair<UserIdParam, object>(UserIdParam.user_phone, checkinData.UserPhone))
 					: PluginContext.PurchaseClient.CreatePurchase(
-						new System.Collections.Generic.Dictionary<CreatePurchaseParam, object>
+						new Dictionary<CreatePurchaseParam, object>
 						{
 						{ CreatePurchaseParam.order_id, order.GetSailPlayOrderNum() },
 						{ CreatePurchaseParam.promocodes, new [] { order.GetPromocodeData() ?? string.Empty } },
@@ -111,7 +112,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
 					order.AsSendedToSailPlay();
 				}
 
-				OrderMtsExtensions.SendToMts(order, attrs)
+				order.SendToMts(attrs)
 					.SendToMtsCashback(attrs);
 			}
 			catch (Exception e)
