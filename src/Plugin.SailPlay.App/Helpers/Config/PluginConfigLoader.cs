@@ -32,14 +32,14 @@ namespace Plugin.SailPlay.App.Helpers.Config
 
             if (File.Exists(configFilePath))
             {
-                pluginConfig = (File.ReadAllText(configFilePath)).FromXml<PluginConfig>() ?? GetDefaultConfig();
+                pluginConfig = File.ReadAllText(configFilePath).FromXml<PluginConfig>() ?? GetDefaultConfig();
                 return pluginConfig;
             }
 
             configFilePath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), BaseOldConfigFileName);
             if (File.Exists(configFilePath))
             {
-                pluginConfig = (File.ReadAllText(configFilePath)).FromJson<PluginConfig>() ?? GetDefaultConfig();
+                pluginConfig = File.ReadAllText(configFilePath).FromJson<PluginConfig>() ?? GetDefaultConfig();
                 Save(pluginConfig);
                 return pluginConfig;
             }
@@ -47,7 +47,7 @@ namespace Plugin.SailPlay.App.Helpers.Config
             configFilePath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), BaseConfigFileName);
             if (File.Exists(configFilePath))
             {
-                pluginConfig = (File.ReadAllText(configFilePath)).FromXml<PluginConfig>() ?? GetDefaultConfig();
+                pluginConfig = File.ReadAllText(configFilePath).FromXml<PluginConfig>() ?? GetDefaultConfig();
                 Save(pluginConfig);
                 return pluginConfig;
             }

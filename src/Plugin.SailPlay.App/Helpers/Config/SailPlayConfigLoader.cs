@@ -1,5 +1,6 @@
 using Plugin.SailPlay.App.Extensions;
 using Clients.SailPlay.Models;
+using System.IO;
 
 namespace Plugin.SailPlay.App.Helpers.Config
 {
@@ -19,11 +20,11 @@ namespace Plugin.SailPlay.App.Helpers.Config
         {
             SailPlayConfig result;
 
-            string configPath = System.IO.Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), ConfigFileName);
+            string configPath = Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), ConfigFileName);
 
-            if (System.IO.File.Exists(configPath))
+            if (File.Exists(configPath))
             {
-                result = (System.IO.File.ReadAllText(configPath)).FromXml<SailPlayConfig>() ?? GetDefaultConfig();
+                result = File.ReadAllText(configPath).FromXml<SailPlayConfig>() ?? GetDefaultConfig();
             }
             else
             {
